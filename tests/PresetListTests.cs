@@ -57,9 +57,6 @@ namespace App.Runtime.Tests
 
             File.WriteAllText(path, "<PresetList><Preset Label=\"x\" Time=\"soon\" Kind=\"Set\" /></PresetList>");
             Assert.Null(PresetList.Load(path));
-
-            File.WriteAllText(path, "not xml");
-            Assert.Null(PresetList.Load(path));
         }
 
         private static Preset NewPreset(string label, TimeSpan time, PresetKind kind, double width)

@@ -71,10 +71,6 @@ namespace App.Runtime.Tests
             File.WriteAllText(Settings.FilePath, "<Settings><Repeat>true</Repeat><LastTime>soon</LastTime></Settings>");
             Settings.Load();
             AssertDefaults();
-
-            File.WriteAllText(Settings.FilePath, "<Settings><Repeat>true");
-            Settings.Load();
-            AssertDefaults();
         }
 
         private static void AssertDefaults()

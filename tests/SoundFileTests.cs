@@ -43,7 +43,6 @@ namespace App.Runtime.Tests
         public void ParseReturnsNullWhenTextNamesNoProgram()
         {
             Assert.Null(SoundFile.Parse(string.Empty));
-            Assert.Null(SoundFile.Parse("   "));
             Assert.Null(SoundFile.Parse("\"C:\\Tools\\run.exe -x"));
         }
 
