@@ -1788,9 +1788,9 @@ namespace App.Runtime
                 this.inputBuffer = new StringBuilder();
             }
 
-            // The buffer holds at most 8 characters, as in 99:59:59. A further character is
-            // ignored but restarts the commit wait.
-            if (8 == this.inputBuffer.Length)
+            // The buffer holds at most 8 characters, as in 99:59:59. A further character other
+            // than a backspace is ignored but restarts the commit wait.
+            if (8 == this.inputBuffer.Length && 'B' != input)
             {
                 this.BeginInput___();
                 return;

@@ -1218,13 +1218,13 @@ internal interface IDataObjectLookup
 }
 
 /// <summary>
-/// Shares its GUID with the lookup interface and redeclares the two inherited methods with new, in
-/// the same order, so the COM vtable slots line up; reordering or dropping either shifts every
-/// later slot and calls the wrong native method.
+/// Has its own GUID, so a query returns the writer's vtable, and redeclares the two inherited
+/// methods with new, in the same order, so the COM vtable slots line up; reordering or dropping
+/// either shifts every later slot and calls the wrong native method.
 /// </summary>
 [ComImport]
 [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-[Guid("92CA9DCD-5622-4bba-A805-5E9F541BD8C9")]
+[Guid("5632b1a4-e38a-400a-928a-d4cd63230295")]
 internal interface IDataObjectWriter : IDataObjectLookup
 {
     /// <summary>
@@ -1289,15 +1289,15 @@ internal interface IMonikerBinder
     /// </summary>
     void CompareMonikers([In] uint count, [In] IntPtr itemList, [In] [Out] ref BindFlags attributes);
     /// <summary>
-    /// SizeParamIndex 2 would point at the IntPtr item list argument rather than a count, so the
-    /// marshalled length depends on what that argument holds.
+    /// SizeParamIndex 1 ties the marshalled length of the item list to count.
     /// </summary>
     [return: MarshalAs(UnmanagedType.Interface)]
-    object IsRunningObject([In] IntPtr owner, [In] uint count, [In] [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.SysInt, SizeParamIndex = 2)] IntPtr itemList, [In] ref Guid interfaceId, [In] [Out] ref uint reserved);
+    object IsRunningObject([In] IntPtr owner, [In] uint count, [In] [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.SysInt, SizeParamIndex = 1)] IntPtr[] itemList, [In] ref Guid interfaceId, [In] [Out] ref uint reserved);
     /// <summary>
-    /// The returned name pointer is native memory owned by the caller.
+    /// name points at a caller-allocated native name record (264 bytes in a 32-bit process, 272 in a
+    /// 64-bit one) that the call fills; a string it points to is native memory owned by the caller.
     /// </summary>
-    void RegisterObject([In] IntPtr itemList, [In] RegisterFlags flags, out IntPtr name);
+    void RegisterObject([In] IntPtr itemList, [In] RegisterFlags flags, [In] IntPtr name);
     /// <summary>
     /// newItemList is allocated natively and must be freed by the caller.
     /// </summary>
