@@ -280,7 +280,7 @@ namespace App.Runtime
         private TimeSpan validInputWait = new TimeSpan(0, 0, 2);
         private TimeSpan invalidInputWait = new TimeSpan(0, 0, 5);
         /// <summary>
-        /// Each blink tick lasts 200 ms. OnBlinkTimerTick___ stops after count 6, so it makes three
+        /// Each blink tick lasts 200 ms. OnBlinkTimerTick stops after count 6, so it makes three
         /// white flashes.
         /// </summary>
         private TimeSpan blinkInterval = new TimeSpan(0, 0, 0, 0, 200);
@@ -377,20 +377,20 @@ namespace App.Runtime
             this.UseLayoutRounding = true;
             // The scroll viewer style is registered first because the context menu and menu item
             // templates look it up by key with FindResource.
-            this.CreateScrollViewerStyled___();
-            this.AlterContextMenu___();
-            this.CreateMenuItemStyle___();
-            this.CreateMenuItemSeparatorStyle___();
-            this.Closing += this.OnWindowClosing___;
-            this.Loaded += this.OnWindowLoaded___;
+            this.CreateScrollViewerStyled();
+            this.AlterContextMenu();
+            this.CreateMenuItemStyle();
+            this.CreateMenuItemSeparatorStyle();
+            this.Closing += this.OnWindowClosing;
+            this.Loaded += this.OnWindowLoaded;
             // This is a static event and holds a reference to this window until it is removed.
-            SystemEvents.DisplaySettingsChanged += this.OnDisplaySettingsChanged___;
+            SystemEvents.DisplaySettingsChanged += this.OnDisplaySettingsChanged;
         }
 
         /// <summary>
         /// コンテキストメニューにスタイルを設定する。
         /// </summary>
-        private void AlterContextMenu___()
+        private void AlterContextMenu()
         {
             Style st = new Style(typeof(ContextMenu));
 
@@ -427,7 +427,7 @@ namespace App.Runtime
         /// <summary>
         /// メニューアイテムのスタイルを作成する。
         /// </summary>
-        private void CreateMenuItemStyle___()
+        private void CreateMenuItemStyle()
         {
             Style style = new Style(typeof(MenuItem));
 
@@ -643,7 +643,7 @@ namespace App.Runtime
         /// <summary>
         /// スクロールビューワのスタイルを作成する。
         /// </summary>
-        private void CreateScrollViewerStyled___()
+        private void CreateScrollViewerStyled()
         {
             Style style = new Style(typeof(ScrollViewer));
             // Horizontal scrolling is hidden and vertical appears only when needed, so a long font
@@ -679,19 +679,19 @@ namespace App.Runtime
             // These one-way bindings copy offset, extent, viewport and visibility from the
             // ScrollViewer. The bar only reflects the scroller's state and does not drive it
             // through the binding.
-            verticalScrollBarFactory.SetBinding(RangeBase.ValueProperty, this.ConstructFromTemplatedParent___(ResourceLoader.LookupString(38705)));
-            verticalScrollBarFactory.SetBinding(RangeBase.MaximumProperty, this.ConstructFromTemplatedParent___(ResourceLoader.LookupString(38694)));
-            verticalScrollBarFactory.SetBinding(ScrollBar.ViewportSizeProperty, this.ConstructFromTemplatedParent___(ResourceLoader.LookupString(38673)));
-            verticalScrollBarFactory.SetBinding(UIElement.VisibilityProperty, this.ConstructFromTemplatedParent___(ResourceLoader.LookupString(38662)));
+            verticalScrollBarFactory.SetBinding(RangeBase.ValueProperty, this.ConstructFromTemplatedParent(ResourceLoader.LookupString(38705)));
+            verticalScrollBarFactory.SetBinding(RangeBase.MaximumProperty, this.ConstructFromTemplatedParent(ResourceLoader.LookupString(38694)));
+            verticalScrollBarFactory.SetBinding(ScrollBar.ViewportSizeProperty, this.ConstructFromTemplatedParent(ResourceLoader.LookupString(38673)));
+            verticalScrollBarFactory.SetBinding(UIElement.VisibilityProperty, this.ConstructFromTemplatedParent(ResourceLoader.LookupString(38662)));
             gridFactory.AppendChild(verticalScrollBarFactory);
 
             FrameworkElementFactory horizontalScrollBarFactory = new FrameworkElementFactory(typeof(ScrollBar), ResourceLoader.LookupString(38882));
             horizontalScrollBarFactory.SetValue(Grid.RowProperty, 1);
             horizontalScrollBarFactory.SetValue(ScrollBar.OrientationProperty, Orientation.Horizontal);
-            horizontalScrollBarFactory.SetBinding(RangeBase.ValueProperty, this.ConstructFromTemplatedParent___(ResourceLoader.LookupString(38853)));
-            horizontalScrollBarFactory.SetBinding(RangeBase.MaximumProperty, this.ConstructFromTemplatedParent___(ResourceLoader.LookupString(38836)));
-            horizontalScrollBarFactory.SetBinding(ScrollBar.ViewportSizeProperty, this.ConstructFromTemplatedParent___(ResourceLoader.LookupString(38820)));
-            horizontalScrollBarFactory.SetBinding(UIElement.VisibilityProperty, this.ConstructFromTemplatedParent___(ResourceLoader.LookupString(38826)));
+            horizontalScrollBarFactory.SetBinding(RangeBase.ValueProperty, this.ConstructFromTemplatedParent(ResourceLoader.LookupString(38853)));
+            horizontalScrollBarFactory.SetBinding(RangeBase.MaximumProperty, this.ConstructFromTemplatedParent(ResourceLoader.LookupString(38836)));
+            horizontalScrollBarFactory.SetBinding(ScrollBar.ViewportSizeProperty, this.ConstructFromTemplatedParent(ResourceLoader.LookupString(38820)));
+            horizontalScrollBarFactory.SetBinding(UIElement.VisibilityProperty, this.ConstructFromTemplatedParent(ResourceLoader.LookupString(38826)));
             gridFactory.AppendChild(horizontalScrollBarFactory);
 
             ControlTemplate controlTemplate = new ControlTemplate(typeof(ScrollViewer));
@@ -705,7 +705,7 @@ namespace App.Runtime
         /// <summary>
         /// テンプレートの親を参照する一方向のバインディングを作成する。
         /// </summary>
-        private Binding ConstructFromTemplatedParent___(string property)
+        private Binding ConstructFromTemplatedParent(string property)
         {
             Binding binding = new Binding(property);
             binding.Mode = BindingMode.OneWay;
@@ -716,7 +716,7 @@ namespace App.Runtime
         /// <summary>
         /// メニューの区分線スタイルを作成する。
         /// </summary>
-        private void CreateMenuItemSeparatorStyle___()
+        private void CreateMenuItemSeparatorStyle()
         {
             Style style = new Style(typeof(Separator));
             style.Setters.Add(new Setter(UIElement.SnapsToDevicePixelsProperty, true));
@@ -736,7 +736,7 @@ namespace App.Runtime
         /// <summary>
         /// 仮想キーとマウスホイールの取得の設定を行う。
         /// </summary>
-        private void SetupHooks___()
+        private void SetupHooks()
         {
             // A handle is installed only when none exists, so repeated deactivation never stacks a
             // second hook.
@@ -744,13 +744,13 @@ namespace App.Runtime
             {
                 // The delegate is kept in a field so the garbage collector cannot free it while
                 // native code still calls it through the hook.
-                this.keybordCallbackProc = new NativeMethods.HookProcedure(this.KeybordHookProc___);
+                this.keybordCallbackProc = new NativeMethods.HookProcedure(this.KeybordHookProc);
                 hookVkeyCapture = NativeMethods.SetWindowsHookEx(WhKeyboardLowLevel, this.keybordCallbackProc, global::ModuleHandle.GetModuleHandle(Process.GetCurrentProcess().MainModule.ModuleName), 0u);
             }
 
             if (IntPtr.Zero == hookMouseWheel)
             {
-                this.mouseCallbackProc = new NativeMethods.HookProcedure(this.MouseHookProc___);
+                this.mouseCallbackProc = new NativeMethods.HookProcedure(this.MouseHookProc);
                 hookMouseWheel = NativeMethods.SetWindowsHookEx(WhMouseLowLevel, this.mouseCallbackProc, global::ModuleHandle.GetModuleHandle(Process.GetCurrentProcess().MainModule.ModuleName), 0u);
             }
         }
@@ -758,7 +758,7 @@ namespace App.Runtime
         /// <summary>
         /// 仮想キーとマウスホイールの取得の設定を解除する。
         /// </summary>
-        private void ReleaseHooks___()
+        private void ReleaseHooks()
         {
             // A handle is cleared only when unhooking succeeds. After a failure the next call
             // retries with the same handle.
@@ -776,7 +776,7 @@ namespace App.Runtime
         /// <summary>
         /// マウスホイールの動きを処理する。
         /// </summary>
-        private IntPtr MouseHookProc___(int nCode, IntPtr wParam, IntPtr lParam)
+        private IntPtr MouseHookProc(int nCode, IntPtr wParam, IntPtr lParam)
         {
             // The structure is read before nCode is checked. Only nCode 0 means the message may be
             // processed.
@@ -800,10 +800,10 @@ namespace App.Runtime
                         // The wheel delta is in the high word of MouseData, so it is shifted down
                         // by 16. Casting to int first keeps its sign, so a downward notch gives
                         // -120.
-                        this.OnMouseWheel___(null, new MouseWheelEventArgs(Mouse.PrimaryDevice, (int)mouseInfo.Time, (int)mouseInfo.MouseData >> 16));
+                        this.OnMouseWheel(null, new MouseWheelEventArgs(Mouse.PrimaryDevice, (int)mouseInfo.Time, (int)mouseInfo.MouseData >> 16));
                         if (Settings.WheelHook && !this.IsActive)
                         {
-                            this.BringToFront___();
+                            this.BringToFront();
                         }
 
                         // A non-zero return swallows the wheel message, so the window under the
@@ -821,7 +821,7 @@ namespace App.Runtime
         /// <summary>
         /// キーコードを処理する。
         /// </summary>
-        private IntPtr KeybordHookProc___(int nCode, IntPtr wParam, IntPtr lParam)
+        private IntPtr KeybordHookProc(int nCode, IntPtr wParam, IntPtr lParam)
         {
             KeyboardHookData keyInfo = new KeyboardHookData();
             keyInfo = (KeyboardHookData)Marshal.PtrToStructure(lParam, keyInfo.GetType());
@@ -847,7 +847,7 @@ namespace App.Runtime
                             this.countControlKey = 0;
                             if (!this.IsActive)
                             {
-                                this.BringToFront___();
+                                this.BringToFront();
                             }
                         }
                     }
@@ -872,11 +872,11 @@ namespace App.Runtime
         /// <summary>
         /// ウィンドウを閉じる前の処理を行う。
         /// </summary>
-        private void OnWindowClosing___(object sender, CancelEventArgs e)
+        private void OnWindowClosing(object sender, CancelEventArgs e)
         {
             // The hooks are global to the desktop and are removed here so no callback reaches a
             // closing window.
-            this.ReleaseHooks___();
+            this.ReleaseHooks();
             this.mediaPlayer.Close();
             // The window is hidden without cancelling the close, so it disappears at once while
             // closing continues.
@@ -886,15 +886,15 @@ namespace App.Runtime
         /// <summary>
         /// ウィンドウの読み込み完了時に初期化する。
         /// </summary>
-        private void OnWindowLoaded___(object sender, RoutedEventArgs e)
+        private void OnWindowLoaded(object sender, RoutedEventArgs e)
         {
-            this.Initialize___();
+            this.Initialize();
         }
 
         /// <summary>
         /// 最小化ボタンを処理する。
         /// </summary>
-        private void OnMinimizeClick___(object sender, RoutedEventArgs e)
+        private void OnMinimizeClick(object sender, RoutedEventArgs e)
         {
             this.WindowState = WindowState.Minimized;
         }
@@ -902,7 +902,7 @@ namespace App.Runtime
         /// <summary>
         /// 最大化ボタンを処理する。
         /// </summary>
-        private void OnMaximizeClick___(object sender, RoutedEventArgs e)
+        private void OnMaximizeClick(object sender, RoutedEventArgs e)
         {
             if (WindowState.Maximized == this.WindowState)
             {
@@ -916,25 +916,25 @@ namespace App.Runtime
         /// <summary>
         /// 閉じるボタンを処理する。
         /// </summary>
-        private void OnCloseClick___(object sender, RoutedEventArgs e)
+        private void OnCloseClick(object sender, RoutedEventArgs e)
         {
             // The close button ends the whole application, saving settings and removing the tray
             // icon.
-            this.CloseApplication___(null, null);
+            this.CloseApplication(null, null);
         }
 
         /// <summary>
         /// ディスプレイ設定の変更を処理する。
         /// </summary>
-        private void OnDisplaySettingsChanged___(object sender, EventArgs e)
+        private void OnDisplaySettingsChanged(object sender, EventArgs e)
         {
-            this.JudgeThisScreenInfo___();
+            this.JudgeThisScreenInfo();
         }
 
         /// <summary>
         /// マウスホイールで時間を増減する。
         /// </summary>
-        private void OnMouseWheel___(object sender, MouseWheelEventArgs e)
+        private void OnMouseWheel(object sender, MouseWheelEventArgs e)
         {
             TimeSpan delta;
             switch (this.wheelUnit)
@@ -961,15 +961,15 @@ namespace App.Runtime
                     // During the alarm a wheel turn first clears the setting to zero, so turning
                     // up by one minute gives exactly 1:00. With Repeat on, the reset inside also
                     // restarts the timer.
-                    this.ResetTimerWith___(TimeSpan.Zero);
-                    this.AddSetting___(delta);
+                    this.ResetTimerWith(TimeSpan.Zero);
+                    this.AddSetting(delta);
                     break;
                 case TimerState.Paused:
                 case TimerState.Running:
-                    this.AddRunning___(delta);
+                    this.AddRunning(delta);
                     break;
                 case TimerState.Stopped:
-                    this.AddSetting___(delta);
+                    this.AddSetting(delta);
                     break;
             }
         }
@@ -977,7 +977,7 @@ namespace App.Runtime
         /// <summary>
         /// マウスが時刻表示から離れたときの処理を行う。
         /// </summary>
-        private void OnTimeMouseLeave___(object sender, MouseEventArgs e)
+        private void OnTimeMouseLeave(object sender, MouseEventArgs e)
         {
             this.isMouseOverTime = false;
         }
@@ -985,7 +985,7 @@ namespace App.Runtime
         /// <summary>
         /// マウスが時刻表示に入ったときの処理を行う。
         /// </summary>
-        private void OnTimeMouseEnter___(object sender, MouseEventArgs e)
+        private void OnTimeMouseEnter(object sender, MouseEventArgs e)
         {
             this.isMouseOverTime = true;
             this.displayTimer.Start();
@@ -994,7 +994,7 @@ namespace App.Runtime
         /// <summary>
         /// プリセットボタンを処理する。
         /// </summary>
-        private void OnPresetClick___(object sender, RoutedEventArgs e)
+        private void OnPresetClick(object sender, RoutedEventArgs e)
         {
             Button button = sender as Button;
             // Every preset button has its Preset in Tag, set when the buttons are created.
@@ -1007,11 +1007,11 @@ namespace App.Runtime
                     switch (this.state)
                     {
                         case TimerState.Stopped:
-                            this.AddSetting___(-preset.Time);
+                            this.AddSetting(-preset.Time);
                             break;
                         case TimerState.Paused:
                         case TimerState.Running:
-                            this.AddRunning___(-preset.Time);
+                            this.AddRunning(-preset.Time);
                             break;
                     }
 
@@ -1020,20 +1020,20 @@ namespace App.Runtime
                     switch (this.state)
                     {
                         case TimerState.Stopped:
-                            this.AddSetting___(preset.Time);
+                            this.AddSetting(preset.Time);
                             break;
                         case TimerState.Paused:
                         case TimerState.Running:
-                            this.AddRunning___(preset.Time);
+                            this.AddRunning(preset.Time);
                             break;
                     }
 
                     break;
                 case PresetKind.Set:
-                    this.SetTimer___(preset.Time, true);
+                    this.SetTimer(preset.Time, true);
                     break;
                 case PresetKind.Exit:
-                    this.CloseApplication___(null, null);
+                    this.CloseApplication(null, null);
                     break;
                 case PresetKind.Reset:
                     // Reset does nothing while stopped or while typing, so it never cancels
@@ -1043,16 +1043,16 @@ namespace App.Runtime
                         case TimerState.Alarm:
                         case TimerState.Paused:
                         case TimerState.Running:
-                            this.ResetTimer___(true);
+                            this.ResetTimer(true);
                             break;
                     }
 
                     break;
                 case PresetKind.StartPause:
-                    this.ToggleTimer___();
+                    this.ToggleTimer();
                     break;
                 case PresetKind.Menu:
-                    this.ShowContextMenu___();
+                    this.ShowContextMenu();
                     break;
             }
         }
@@ -1060,27 +1060,27 @@ namespace App.Runtime
         /// <summary>
         /// 状態に応じてタイマーの開始・一時停止・再開・リセットを切り替える。
         /// </summary>
-        private void ToggleTimer___()
+        private void ToggleTimer()
         {
             switch (this.state)
             {
                 case TimerState.Alarm:
-                    this.ResetTimer___(true);
+                    this.ResetTimer(true);
                     break;
                 case TimerState.Stopped:
                     // A zero setting is never started. It would end on the first tick and raise
                     // the alarm at once.
                     if (TimeSpan.Zero < this.spanSetting)
                     {
-                        this.StartTimer___();
+                        this.StartTimer();
                     }
 
                     break;
                 case TimerState.Paused:
-                    this.ResumeTimer___();
+                    this.ResumeTimer();
                     break;
                 case TimerState.Running:
-                    this.PauseTimer___();
+                    this.PauseTimer();
                     break;
             }
         }
@@ -1088,18 +1088,18 @@ namespace App.Runtime
         /// <summary>
         /// 通知アイコンのクリックを処理する。
         /// </summary>
-        private void NotifyIconMouseClick___(object sender, System.Windows.Forms.MouseEventArgs e)
+        private void NotifyIconMouseClick(object sender, System.Windows.Forms.MouseEventArgs e)
         {
             switch (e.Button)
             {
                 case System.Windows.Forms.MouseButtons.Left:
-                    this.ShowWindow___();
+                    this.ShowWindow();
                     break;
                 case System.Windows.Forms.MouseButtons.Right:
                     // The window is activated first so the menu opened from the tray gets keyboard
                     // focus and closes on an outside click.
                     this.Activate();
-                    this.ShowContextMenu___();
+                    this.ShowContextMenu();
                     break;
             }
         }
@@ -1107,20 +1107,20 @@ namespace App.Runtime
         /// <summary>
         /// サウンドの再生終了を処理する。
         /// </summary>
-        private void OnMediaEnded___(object sender, EventArgs e)
+        private void OnMediaEnded(object sender, EventArgs e)
         {
-            // The timer ends here only when a sound was played. When none was played, EndTimer___
+            // The timer ends here only when a sound was played. When none was played, EndTimer
             // closes at once instead.
             if (0 < AppConfig.StartSeconds && AppConfig.AutoStart && AppConfig.ExitAfterAlarm)
             {
-                this.CloseApplication___(null, null);
+                this.CloseApplication(null, null);
             }
         }
 
         /// <summary>
         /// 初期化する。
         /// </summary>
-        private void Initialize___()
+        private void Initialize()
         {
             System.Reflection.Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
             this.Icon = BitmapFrame.Create(assembly.GetManifestResourceStream(ResourceLoader.LookupString(37278)));
@@ -1135,26 +1135,26 @@ namespace App.Runtime
 
             this.notifyIcon.Text = this.appName;
             this.notifyIcon.Icon = MxApplication.Properties.Resources.AppIcon;
-            this.notifyIcon.MouseClick += this.NotifyIconMouseClick___;
+            this.notifyIcon.MouseClick += this.NotifyIconMouseClick;
 
-            this.AttachEvents___();
+            this.AttachEvents();
             // Settings must be loaded before presets, screen layout, font and last time are read
             // below.
             Settings.Load();
-            this.LoadPresets___();
-            this.CreatePresetButtons___();
+            this.LoadPresets();
+            this.CreatePresetButtons();
             // The preset file is written only when it does not exist yet. The defaults built in
-            // LoadPresets___ thus become an editable file, and an existing file is never
+            // LoadPresets thus become an editable file, and an existing file is never
             // overwritten.
-            this.SavePresets___();
-            this.JudgeThisScreenInfo___();
+            this.SavePresets();
+            this.JudgeThisScreenInfo();
 
             // Bounds are stored per screen resolution, so each monitor size keeps its own position
             // and size.
             WindowBounds bounds = Settings.ScreenLayout.GetBounds(this.thisScreen.Bounds.Width, this.thisScreen.Bounds.Height);
 
-            this.ApplyTitleBarVisibility___();
-            this.ApplyPresetBarVisibility___();
+            this.ApplyTitleBarVisibility();
+            this.ApplyPresetBarVisibility();
 
             // Left and Top are clamped between 0 and the screen size, so a position saved on a
             // larger screen still starts inside this one. Width and height are not clamped.
@@ -1170,8 +1170,8 @@ namespace App.Runtime
             this.spanSetting = (0 < AppConfig.StartSeconds) ? new TimeSpan(0, 0, AppConfig.StartSeconds) : Settings.LastTime;
             // The state is still Stopped here, so this shows the setting without needing the input
             // patterns built below.
-            this.UpdateRestTime___();
-            this.UpdateSoundFiles___();
+            this.UpdateRestTime();
+            this.UpdateSoundFiles();
 
             // The combined pattern accepts any one of the three forms. It is used only to sort
             // pasted or dropped lines, and the single-form patterns then decide how to parse.
@@ -1198,56 +1198,56 @@ namespace App.Runtime
         /// <summary>
         /// イベントハンドラを登録する。
         /// </summary>
-        private void AttachEvents___()
+        private void AttachEvents()
         {
-            this.closeButton.Click += this.OnCloseClick___;
-            this.maximizeButton.Click += this.OnMaximizeClick___;
-            this.minimizeButton.Click += this.OnMinimizeClick___;
-            this.displayTimer.Tick += this.OnDisplayTimerTick___;
-            this.doubleClickTimer.Tick += this.OnDoubleClickTimerTick___;
-            this.inputTimer.Tick += this.OnInputTimerTick___;
-            this.blinkTimer.Tick += this.OnBlinkTimerTick___;
-            this.timeText.MouseWheel += this.OnMouseWheel___;
-            this.timeText.MouseLeave += this.OnTimeMouseLeave___;
-            this.timeText.MouseEnter += this.OnTimeMouseEnter___;
-            this.contextMenu.Closed += this.OnContextMenuClosed___;
-            this.contextMenu.Opened += this.OnContextMenuOpened___;
-            this.mediaPlayer.MediaEnded += this.OnMediaEnded___;
+            this.closeButton.Click += this.OnCloseClick;
+            this.maximizeButton.Click += this.OnMaximizeClick;
+            this.minimizeButton.Click += this.OnMinimizeClick;
+            this.displayTimer.Tick += this.OnDisplayTimerTick;
+            this.doubleClickTimer.Tick += this.OnDoubleClickTimerTick;
+            this.inputTimer.Tick += this.OnInputTimerTick;
+            this.blinkTimer.Tick += this.OnBlinkTimerTick;
+            this.timeText.MouseWheel += this.OnMouseWheel;
+            this.timeText.MouseLeave += this.OnTimeMouseLeave;
+            this.timeText.MouseEnter += this.OnTimeMouseEnter;
+            this.contextMenu.Closed += this.OnContextMenuClosed;
+            this.contextMenu.Opened += this.OnContextMenuOpened;
+            this.mediaPlayer.MediaEnded += this.OnMediaEnded;
         }
 
         /// <summary>
         /// タイマーの計測を開始する。
         /// </summary>
-        private void StartTimer___()
+        private void StartTimer()
         {
             this.state = TimerState.Running;
             this.dtStart = DateTime.Now;
             // The end is fixed once from the start. Later changes move dtStart and recompute dtEnd
             // from it, so dtEnd = dtStart + spanSetting holds while running.
             this.dtEnd = this.dtStart.Add(this.spanSetting);
-            this.UpdateClockColor___();
-            this.BeginVisualUpdate___();
+            this.UpdateClockColor();
+            this.BeginVisualUpdate();
             if (Settings.HideOnStart)
             {
-                this.HideWindow___();
+                this.HideWindow();
             }
         }
 
         /// <summary>
         /// タイマーを一時停止する。
         /// </summary>
-        private void PauseTimer___()
+        private void PauseTimer()
         {
             // Pausing keeps dtEnd and stops nothing else. spanRest holds the last computed
             // remainder, and the display timer stops itself on its next tick.
             this.state = TimerState.Paused;
-            this.UpdateClockColor___();
+            this.UpdateClockColor();
         }
 
         /// <summary>
         /// 一時停止したタイマーを再開する。
         /// </summary>
-        private void ResumeTimer___()
+        private void ResumeTimer()
         {
             this.state = TimerState.Running;
             // Resuming puts the end at now plus the remainder. The start is then derived back so
@@ -1255,51 +1255,51 @@ namespace App.Runtime
             // start = end − 5:00.
             this.dtEnd = DateTime.Now.Add(this.spanRest);
             this.dtStart = this.dtEnd - this.spanSetting;
-            this.UpdateClockColor___();
-            this.BeginVisualUpdate___();
+            this.UpdateClockColor();
+            this.BeginVisualUpdate();
         }
 
         /// <summary>
         /// タイマーを停止状態に戻す。
         /// </summary>
         /// <param name="manual">利用者の操作によるリセットか否か。</param>
-        private void ResetTimer___(bool manual)
+        private void ResetTimer(bool manual)
         {
             // Stopped shows spanSetting again, so the remainder left from a run is no longer
             // visible.
             this.state = TimerState.Stopped;
-            this.UpdateRestTime___();
-            this.UpdateClockColor___();
+            this.UpdateRestTime();
+            this.UpdateClockColor();
             // Only a reset that is not manual restarts when Repeat is set. A click or a key never
             // starts the next run.
             if (!manual && Settings.Repeat)
             {
-                this.StartTimer___();
+                this.StartTimer();
             }
         }
 
         /// <summary>
         /// 設定時間を変更してタイマーを停止状態に戻す。
         /// </summary>
-        private void ResetTimerWith___(TimeSpan span)
+        private void ResetTimerWith(TimeSpan span)
         {
             this.spanSetting = span;
-            this.ResetTimer___(false);
+            this.ResetTimer(false);
         }
 
         /// <summary>
         /// 時間切れの処理を行う。
         /// </summary>
-        private void EndTimer___()
+        private void EndTimer()
         {
             this.state = TimerState.Alarm;
-            this.UpdateClockColor___();
+            this.UpdateClockColor();
             // The sound starts before the window is shown, so the notice and the sound begin
             // together.
-            bool played = this.PlaySound___();
+            bool played = this.PlaySound();
             if (Settings.ShowOnAlarm)
             {
-                this.ShowWindow___();
+                this.ShowWindow();
                 // Setting Topmost briefly and then clearing it raises the window above the others
                 // once without leaving it always on top.
                 this.Topmost = true;
@@ -1309,26 +1309,26 @@ namespace App.Runtime
 
             if (this.notifyIcon.Visible && Settings.BalloonOnAlarm)
             {
-                this.ShowBalloonTip___();
+                this.ShowBalloonTip();
             }
 
             // With Repeat on, the alarm state lasts no longer than this call, because the reset
             // starts the next run at once.
             if (Settings.ResetOnAlarm || Settings.Repeat)
             {
-                this.ResetTimer___(false);
+                this.ResetTimer(false);
             }
 
             // When no sound was played, the program exits here. Otherwise it waits for the end of
-            // the sound in OnMediaEnded___.
+            // the sound in OnMediaEnded.
             if (0 < AppConfig.StartSeconds && AppConfig.AutoStart && AppConfig.ExitAfterAlarm && !played)
             {
-                this.CloseApplication___(null, null);
+                this.CloseApplication(null, null);
             }
 
             // Programs run after the reset and can still run when the shutdown above was
             // requested, because Shutdown does not return at once.
-            this.RunPrograms___();
+            this.RunPrograms();
         }
 
         /// <summary>
@@ -1336,7 +1336,7 @@ namespace App.Runtime
         /// </summary>
         /// <param name="span">新しい設定時間。</param>
         /// <param name="start">停止中であれば開始するか否か。</param>
-        private void SetTimer___(TimeSpan span, bool start)
+        private void SetTimer(TimeSpan span, bool start)
         {
             switch (this.state)
             {
@@ -1345,7 +1345,7 @@ namespace App.Runtime
                     this.spanSetting = span;
                     if (start)
                     {
-                        this.StartTimer___();
+                        this.StartTimer();
                     }
 
                     break;
@@ -1356,7 +1356,7 @@ namespace App.Runtime
                     TimeSpan difference = span - this.spanSetting;
                     this.spanRest += difference;
                     this.spanSetting = span;
-                    this.UpdateRestTime___();
+                    this.UpdateRestTime();
                     break;
                 case TimerState.Running:
                     this.spanSetting = span;
@@ -1370,7 +1370,7 @@ namespace App.Runtime
         /// <summary>
         /// 停止中の設定時間を増減する。
         /// </summary>
-        private void AddSetting___(TimeSpan delta)
+        private void AddSetting(TimeSpan delta)
         {
             this.spanSetting += delta;
             // Subtracting below zero stops at 0:00 instead of producing a negative span.
@@ -1379,16 +1379,16 @@ namespace App.Runtime
                 this.spanSetting = TimeSpan.Zero;
             }
 
-            this.LimitMaximum___(ref this.spanSetting);
+            this.LimitMaximum(ref this.spanSetting);
             // The manual reset redraws with the new setting and never starts the timer, even with
             // Repeat on.
-            this.ResetTimer___(true);
+            this.ResetTimer(true);
         }
 
         /// <summary>
         /// 時間を最大値以下に制限する。
         /// </summary>
-        private void LimitMaximum___(ref TimeSpan span)
+        private void LimitMaximum(ref TimeSpan span)
         {
             if (this.maxHms < span)
             {
@@ -1399,7 +1399,7 @@ namespace App.Runtime
         /// <summary>
         /// 開始時刻を表示できる範囲に制限する。
         /// </summary>
-        private void LimitStartTime___()
+        private void LimitStartTime()
         {
             DateTime now = DateTime.Now;
             switch (Settings.DisplayType)
@@ -1433,12 +1433,12 @@ namespace App.Runtime
         /// <summary>
         /// 動作中・一時停止中の残り時間を増減する。
         /// </summary>
-        private void AddRunning___(TimeSpan delta)
+        private void AddRunning(TimeSpan delta)
         {
             // Moving the start moves the end by the same delta. Adding 15 s while running
             // therefore adds 15 s to the remainder.
             this.dtStart += delta;
-            this.LimitStartTime___();
+            this.LimitStartTime();
             this.dtEnd = this.dtStart + this.spanSetting;
             if (TimerState.Paused == this.state)
             {
@@ -1450,24 +1450,24 @@ namespace App.Runtime
                     this.spanRest = TimeSpan.Zero;
                 }
 
-                this.LimitMaximum___(ref this.spanRest);
-                this.UpdateRestTime___();
+                this.LimitMaximum(ref this.spanRest);
+                this.UpdateRestTime();
             }
         }
 
         /// <summary>
         /// 秒単位で時間を増やす。
         /// </summary>
-        private void IncreaseSeconds___(int seconds)
+        private void IncreaseSeconds(int seconds)
         {
             switch (this.state)
             {
                 case TimerState.Stopped:
-                    this.AddSetting___(new TimeSpan(0, 0, seconds));
+                    this.AddSetting(new TimeSpan(0, 0, seconds));
                     break;
                 case TimerState.Paused:
                 case TimerState.Running:
-                    this.AddRunning___(new TimeSpan(0, 0, seconds));
+                    this.AddRunning(new TimeSpan(0, 0, seconds));
                     break;
             }
         }
@@ -1475,16 +1475,16 @@ namespace App.Runtime
         /// <summary>
         /// 秒単位で時間を減らす。
         /// </summary>
-        private void DecreaseSeconds___(int seconds)
+        private void DecreaseSeconds(int seconds)
         {
             switch (this.state)
             {
                 case TimerState.Stopped:
-                    this.AddSetting___(new TimeSpan(0, 0, -seconds));
+                    this.AddSetting(new TimeSpan(0, 0, -seconds));
                     break;
                 case TimerState.Paused:
                 case TimerState.Running:
-                    this.AddRunning___(new TimeSpan(0, 0, -seconds));
+                    this.AddRunning(new TimeSpan(0, 0, -seconds));
                     break;
             }
         }
@@ -1492,7 +1492,7 @@ namespace App.Runtime
         /// <summary>
         /// 停止中の設定時間の秒を切り捨てる。
         /// </summary>
-        private void TruncateSeconds___()
+        private void TruncateSeconds()
         {
             if (TimerState.Stopped == this.state)
             {
@@ -1501,13 +1501,13 @@ namespace App.Runtime
                 this.spanSetting = new TimeSpan(this.spanSetting.Days, this.spanSetting.Hours, this.spanSetting.Minutes, 0);
             }
 
-            this.UpdateRestTime___();
+            this.UpdateRestTime();
         }
 
         /// <summary>
         /// 現在のスクリーンを特定する。
         /// </summary>
-        private void JudgeThisScreenInfo___()
+        private void JudgeThisScreenInfo()
         {
             WindowInteropHelper interopHelper = new WindowInteropHelper(Application.Current.MainWindow);
             // The screen is taken from the main window's handle, which is this window when it is
@@ -1518,7 +1518,7 @@ namespace App.Runtime
         /// <summary>
         /// マウス位置からホイール操作の単位を判定する。
         /// </summary>
-        private void JudgeWheelUnit___()
+        private void JudgeWheelUnit()
         {
             if (this.isMouseOverTime)
             {
@@ -1561,7 +1561,7 @@ namespace App.Runtime
         /// <summary>
         /// 表示の更新を開始する。
         /// </summary>
-        private void BeginVisualUpdate___()
+        private void BeginVisualUpdate()
         {
             // The timer is started only when idle, so a running interval is not restarted and no
             // tick is skipped.
@@ -1574,7 +1574,7 @@ namespace App.Runtime
         /// <summary>
         /// 表示の更新を停止する。
         /// </summary>
-        private void EndVisualUpdate___()
+        private void EndVisualUpdate()
         {
             this.displayTimer.Stop();
         }
@@ -1583,7 +1583,7 @@ namespace App.Runtime
         /// サウンドを再生する。
         /// </summary>
         /// <returns>再生を開始したか否か。</returns>
-        private bool PlaySound___()
+        private bool PlaySound()
         {
             string soundFile = null;
             if (AppConfig.Silent)
@@ -1625,7 +1625,7 @@ namespace App.Runtime
         /// <summary>
         /// 登録されたプログラムを実行する。
         /// </summary>
-        private void RunPrograms___()
+        private void RunPrograms()
         {
             // Programs given at startup run even when running programs is switched off in the
             // settings.
@@ -1675,7 +1675,7 @@ namespace App.Runtime
         /// <summary>
         /// 再生するサウンドファイルの一覧を更新する。
         /// </summary>
-        private void UpdateSoundFiles___()
+        private void UpdateSoundFiles()
         {
             this.listSoundFiles.Clear();
             // The sources take precedence in order: startup files, then enabled saved sounds, then
@@ -1706,7 +1706,7 @@ namespace App.Runtime
         /// <param name="sounds">サウンドファイル。</param>
         /// <param name="programs">プログラム。</param>
         /// <param name="append">既存の登録に追加するか否か。</param>
-        private void AddFiles___(ICollection<string> sounds, ICollection<string> programs, bool append)
+        private void AddFiles(ICollection<string> sounds, ICollection<string> programs, bool append)
         {
             // An empty list leaves existing entries untouched, even when append is false.
             if (0 < sounds.Count)
@@ -1729,7 +1729,7 @@ namespace App.Runtime
                 Settings.Sounds.Sort();
                 // Adding sounds switches playback on, so the new sound is heard at the next alarm.
                 Settings.PlaySound = true;
-                this.UpdateSoundFiles___();
+                this.UpdateSoundFiles();
             }
 
             if (0 < programs.Count)
@@ -1759,7 +1759,7 @@ namespace App.Runtime
         /// <summary>
         /// 全角の数字とコロンを半角にする。
         /// </summary>
-        private string ToHalfWidth___(string text)
+        private string ToHalfWidth(string text)
         {
             // Full-width digits and colon become ASCII so text typed with an East Asian input
             // method still matches the time patterns.
@@ -1770,7 +1770,7 @@ namespace App.Runtime
         /// キー入力の文字を処理する。
         /// </summary>
         /// <param name="input">入力文字。'B'は一文字削除。</param>
-        private void InputChar___(char input)
+        private void InputChar(char input)
         {
             // Typing is accepted only while stopped or already entering. A running, paused or
             // ringing timer ignores digits.
@@ -1792,7 +1792,7 @@ namespace App.Runtime
             // than a backspace is ignored but restarts the commit wait.
             if (8 == this.inputBuffer.Length && 'B' != input)
             {
-                this.BeginInput___();
+                this.BeginInput();
                 return;
             }
 
@@ -1800,16 +1800,16 @@ namespace App.Runtime
             // "1::".
             if (':' == input && (0 == this.inputBuffer.Length || ':' == this.inputBuffer[this.inputBuffer.Length - 1]))
             {
-                this.BeginInput___();
+                this.BeginInput();
                 return;
             }
 
             // Once a colon exists, each later field takes at most two digits. After "1:23" another
             // digit is refused.
-            if (1 < this.inputBuffer.Length && this.IsDigit___(input) && 0 <= this.inputBuffer.ToString().IndexOf(':') &&
-                this.IsDigit___(this.inputBuffer[this.inputBuffer.Length - 1]) && this.IsDigit___(this.inputBuffer[this.inputBuffer.Length - 2]))
+            if (1 < this.inputBuffer.Length && this.IsDigit(input) && 0 <= this.inputBuffer.ToString().IndexOf(':') &&
+                this.IsDigit(this.inputBuffer[this.inputBuffer.Length - 1]) && this.IsDigit(this.inputBuffer[this.inputBuffer.Length - 2]))
             {
-                this.BeginInput___();
+                this.BeginInput();
                 return;
             }
 
@@ -1847,19 +1847,19 @@ namespace App.Runtime
                 this.inputBuffer.Append(input);
             }
 
-            this.BeginInput___();
+            this.BeginInput();
         }
 
         /// <summary>
         /// キー入力を確定する。
         /// </summary>
-        private void CommitInput___()
+        private void CommitInput()
         {
             this.state = TimerState.Stopped;
             this.inputTimer.Stop();
             // Text that matches no pattern leaves the setting unchanged, so an invalid entry falls
             // back to the old value.
-            this.ApplyTimeText___(this.inputBuffer.ToString());
+            this.ApplyTimeText(this.inputBuffer.ToString());
             // The buffer is dropped so the next typed character starts a new entry.
             this.inputBuffer = null;
         }
@@ -1867,20 +1867,20 @@ namespace App.Runtime
         /// <summary>
         /// キー入力状態にして確定待ちを開始する。
         /// </summary>
-        private void BeginInput___()
+        private void BeginInput()
         {
             this.state = TimerState.Entry;
             // The wait depends on validity: valid text commits after 2 seconds, invalid text after
             // 5 seconds.
-            this.inputTimer.Interval = this.IsValidTimeText___(this.inputBuffer.ToString()) ? this.validInputWait : this.invalidInputWait;
+            this.inputTimer.Interval = this.IsValidTimeText(this.inputBuffer.ToString()) ? this.validInputWait : this.invalidInputWait;
             this.inputTimer.Start();
-            this.UpdateRestTime___();
+            this.UpdateRestTime();
         }
 
         /// <summary>
         /// 時刻文字列を設定時間に反映する。
         /// </summary>
-        private void ApplyTimeText___(string text)
+        private void ApplyTimeText(string text)
         {
             if (Regex.IsMatch(text, this.patternSeconds))
             {
@@ -1905,7 +1905,7 @@ namespace App.Runtime
                     Settings.DisplayType = MxApplication.eDisplayType.HMS;
                 }
 
-                this.SetTimer___(span, false);
+                this.SetTimer(span, false);
             }
             else if (Regex.IsMatch(text, this.patternHms))
             {
@@ -1919,7 +1919,7 @@ namespace App.Runtime
                 }
 
                 Settings.DisplayType = MxApplication.eDisplayType.HMS;
-                this.SetTimer___(span, false);
+                this.SetTimer(span, false);
             }
             else if (Regex.IsMatch(text, this.patternMs))
             {
@@ -1933,16 +1933,16 @@ namespace App.Runtime
                 }
 
                 Settings.DisplayType = (this.maxMs < span) ? MxApplication.eDisplayType.HMS : MxApplication.eDisplayType.MS;
-                this.SetTimer___(span, false);
+                this.SetTimer(span, false);
             }
 
-            this.UpdateRestTime___();
+            this.UpdateRestTime();
         }
 
         /// <summary>
         /// 時刻文字列が有効か判定する。
         /// </summary>
-        private bool IsValidTimeText___(string text)
+        private bool IsValidTimeText(string text)
         {
             // An empty buffer is invalid, so it shows red and waits 5 seconds before committing
             // nothing.
@@ -1977,7 +1977,7 @@ namespace App.Runtime
         /// <summary>
         /// 半角数字か判定する。
         /// </summary>
-        private bool IsDigit___(char c)
+        private bool IsDigit(char c)
         {
             // Only ASCII digits count. Full-width digits are converted before they reach this
             // check.
@@ -1987,7 +1987,7 @@ namespace App.Runtime
         /// <summary>
         /// 時間を表示形式に従って表示する。
         /// </summary>
-        private void ShowTime___(TimeSpan span)
+        private void ShowTime(TimeSpan span)
         {
             this.timeText.Inlines.Clear();
             Run run;
@@ -2056,28 +2056,28 @@ namespace App.Runtime
         /// <summary>
         /// 状態に応じて時間の表示を更新する。
         /// </summary>
-        private void UpdateRestTime___()
+        private void UpdateRestTime()
         {
             switch (this.state)
             {
                 case TimerState.Alarm:
-                    this.ShowTime___(this.spanRest);
+                    this.ShowTime(this.spanRest);
                     break;
                 case TimerState.Stopped:
-                    this.ShowTime___(this.spanSetting);
+                    this.ShowTime(this.spanSetting);
                     break;
                 case TimerState.Paused:
                 case TimerState.Running:
                     // 999 ms is added so the display rounds up. A remainder of 4.2 s shows 5, and
                     // 0.001 s shows 1, so 0 appears only at time-up.
-                    this.ShowTime___(this.spanRest + this.displayOffset);
+                    this.ShowTime(this.spanRest + this.displayOffset);
                     break;
                 case TimerState.Entry:
                     string text = this.inputBuffer.ToString();
                     Run run = new Run(text);
                     // Yellow marks text that would be accepted and red marks text that would be
                     // rejected on commit.
-                    run.Foreground = this.IsValidTimeText___(text) ? Brushes.Yellow : Brushes.Red;
+                    run.Foreground = this.IsValidTimeText(text) ? Brushes.Yellow : Brushes.Red;
                     this.timeText.Inlines.Clear();
                     this.timeText.Inlines.Add(run);
                     break;
@@ -2087,7 +2087,7 @@ namespace App.Runtime
         /// <summary>
         /// 状態に応じてアイコンと色を更新する。
         /// </summary>
-        private void UpdateClockColor___()
+        private void UpdateClockColor()
         {
             Path statusIcon = this.rootGrid.FindName(ResourceLoader.LookupString(36941)) as Path;
             switch (this.state)
@@ -2132,44 +2132,44 @@ namespace App.Runtime
         /// <summary>
         /// 表示形式を変更する。
         /// </summary>
-        private void SetDisplayType___(MxApplication.eDisplayType displayType)
+        private void SetDisplayType(MxApplication.eDisplayType displayType)
         {
             Settings.DisplayType = displayType;
-            this.UpdateRestTime___();
+            this.UpdateRestTime();
         }
 
         /// <summary>
         /// 設定に従ってプリセット行の表示を切り替える。
         /// </summary>
-        private void ApplyPresetBarVisibility___()
+        private void ApplyPresetBarVisibility()
         {
             if (Settings.HidePresetBar)
             {
-                this.HidePresetBar___();
+                this.HidePresetBar();
                 return;
             }
 
-            this.ShowPresetBar___();
+            this.ShowPresetBar();
         }
 
         /// <summary>
         /// 設定に従ってタイトル行の表示を切り替える。
         /// </summary>
-        private void ApplyTitleBarVisibility___()
+        private void ApplyTitleBarVisibility()
         {
             if (Settings.HideTitleBar)
             {
-                this.HideTitleBar___();
+                this.HideTitleBar();
                 return;
             }
 
-            this.ShowTitleBar___();
+            this.ShowTitleBar();
         }
 
         /// <summary>
         /// プリセット行を隠す。
         /// </summary>
-        private void HidePresetBar___()
+        private void HidePresetBar()
         {
             RowDefinition row = this.rootGrid.FindName(ResourceLoader.LookupString(36908)) as RowDefinition;
             if (null == row)
@@ -2186,7 +2186,7 @@ namespace App.Runtime
         /// <summary>
         /// プリセット行を表示する。
         /// </summary>
-        private void ShowPresetBar___()
+        private void ShowPresetBar()
         {
             RowDefinition row = this.rootGrid.FindName(ResourceLoader.LookupString(36908)) as RowDefinition;
             if (null == row)
@@ -2202,7 +2202,7 @@ namespace App.Runtime
         /// <summary>
         /// タイトル行を隠す。
         /// </summary>
-        private void HideTitleBar___()
+        private void HideTitleBar()
         {
             RowDefinition row = this.rootGrid.FindName(ResourceLoader.LookupString(36905)) as RowDefinition;
             if (null == row)
@@ -2217,7 +2217,7 @@ namespace App.Runtime
         /// <summary>
         /// タイトル行を表示する。
         /// </summary>
-        private void ShowTitleBar___()
+        private void ShowTitleBar()
         {
             RowDefinition row = this.rootGrid.FindName(ResourceLoader.LookupString(36905)) as RowDefinition;
             if (null == row)
@@ -2232,7 +2232,7 @@ namespace App.Runtime
         /// <summary>
         /// ウィンドウを隠して通知アイコンを表示する。
         /// </summary>
-        private void HideWindow___()
+        private void HideWindow()
         {
             this.Visibility = Visibility.Hidden;
             this.notifyIcon.Visible = true;
@@ -2241,7 +2241,7 @@ namespace App.Runtime
         /// <summary>
         /// ウィンドウを表示して通知アイコンを隠す。
         /// </summary>
-        private void ShowWindow___()
+        private void ShowWindow()
         {
             this.Visibility = Visibility.Visible;
             this.notifyIcon.Visible = false;
@@ -2250,19 +2250,19 @@ namespace App.Runtime
         /// <summary>
         /// ウィンドウを表示して最前面でアクティブにする。
         /// </summary>
-        private void BringToFront___()
+        private void BringToFront()
         {
-            this.ShowWindow___();
+            this.ShowWindow();
             this.Topmost = true;
             // The window is activated after 100 ms on a worker thread. The move to the front then
             // takes effect before activation is requested.
-            ThreadPool.QueueUserWorkItem(new WaitCallback(this.WaitAndActivate___));
+            ThreadPool.QueueUserWorkItem(new WaitCallback(this.WaitAndActivate));
         }
 
         /// <summary>
         /// 前面ウィンドウのスレッドに入力を接続してアクティブにする。
         /// </summary>
-        private void ForceActivate___()
+        private void ForceActivate()
         {
             uint foregroundThreadId = NativeMethods.GetWindowThreadProcessId(NativeMethods.GetForegroundWindow(), IntPtr.Zero);
             uint thisThreadId = (uint)Process.GetCurrentProcess().Threads[0].Id;
@@ -2277,7 +2277,7 @@ namespace App.Runtime
         /// <summary>
         /// 通知アイコンの位置にてバルーンチップを表示する。
         /// </summary>
-        private void ShowBalloonTip___()
+        private void ShowBalloonTip()
         {
             this.notifyIcon.BalloonTipIcon = System.Windows.Forms.ToolTipIcon.Info;
             this.notifyIcon.BalloonTipText = ResourceLoader.LookupString(36906) + DateTime.Now.ToString(ResourceLoader.LookupString(37115));
@@ -2289,7 +2289,7 @@ namespace App.Runtime
         /// <summary>
         /// マウス位置にコンテキストメニューを表示する。
         /// </summary>
-        private void ShowContextMenu___()
+        private void ShowContextMenu()
         {
             this.contextMenu.Placement = PlacementMode.MousePoint;
             // Without a placement target the menu opens at the mouse, which works also when the
@@ -2301,25 +2301,25 @@ namespace App.Runtime
         /// <summary>
         /// コンテキストメニューが閉じたときの処理を行う。
         /// </summary>
-        private void OnContextMenuClosed___(object sender, RoutedEventArgs e)
+        private void OnContextMenuClosed(object sender, RoutedEventArgs e)
         {
             // Items are cleared on close and rebuilt on every open, so checks and enabled states
             // always match the current settings.
             this.contextMenu.Items.Clear();
             // The count drops 100 ms later, so the key-up of the key that closed the menu is still
             // ignored by OnKeyUp.
-            ThreadPool.QueueUserWorkItem(new WaitCallback(this.WaitAndDecrement___));
+            ThreadPool.QueueUserWorkItem(new WaitCallback(this.WaitAndDecrement));
         }
 
         /// <summary>
         /// コンテキストメニューが開いたときに項目を作成する。
         /// </summary>
-        private void OnContextMenuOpened___(object sender, RoutedEventArgs e)
+        private void OnContextMenuOpened(object sender, RoutedEventArgs e)
         {
             // While this is above zero, key handling ignores input, so menu keys do not also act
             // on the timer.
             Interlocked.Increment(ref initializationCount);
-            this.AddBehaviorMenuItems___();
+            this.AddBehaviorMenuItems();
             this.contextMenu.Items.Add(new Separator());
 
             MenuItem item = new MenuItem();
@@ -2327,14 +2327,14 @@ namespace App.Runtime
             item.InputGestureText = ResourceLoader.LookupString(37084);
             // Paste is enabled only when the clipboard holds text at the moment the menu opens.
             item.IsEnabled = Clipboard.ContainsText();
-            item.Click += this.OnPaste___;
+            item.Click += this.OnPaste;
             this.contextMenu.Items.Add(item);
             this.contextMenu.Items.Add(new Separator());
 
-            this.AddDisplayMenuItems___();
-            this.AddWindowMenuItems___();
-            this.AddProgramMenuItems___();
-            this.AddSoundMenuItems___();
+            this.AddDisplayMenuItems();
+            this.AddWindowMenuItems();
+            this.AddProgramMenuItems();
+            this.AddSoundMenuItems();
 
             item = new MenuItem();
             item.Header = ResourceLoader.LookupString(37061);
@@ -2344,41 +2344,41 @@ namespace App.Runtime
             subItem.Header = ResourceLoader.LookupString(37071);
             subItem.IsCheckable = true;
             subItem.IsChecked = Settings.WheelHook;
-            subItem.Click += this.OnToggleWheelHook___;
+            subItem.Click += this.OnToggleWheelHook;
             item.Items.Add(subItem);
 
             subItem = new MenuItem();
             subItem.Header = ResourceLoader.LookupString(37751);
             subItem.IsCheckable = true;
             subItem.IsChecked = Settings.ControlKeyHook;
-            subItem.Click += this.OnToggleControlKeyHook___;
+            subItem.Click += this.OnToggleControlKeyHook;
             item.Items.Add(subItem);
             this.contextMenu.Items.Add(new Separator());
 
             item = new MenuItem();
             item.Header = ResourceLoader.LookupString(37692);
             item.InputGestureText = ResourceLoader.LookupString(37664);
-            item.Click += this.CloseApplication___;
+            item.Click += this.CloseApplication;
             this.contextMenu.Items.Add(item);
         }
 
         /// <summary>
         /// 動作設定のメニュー項目を追加する。
         /// </summary>
-        private void AddBehaviorMenuItems___()
+        private void AddBehaviorMenuItems()
         {
             MenuItem item = new MenuItem();
             item.Header = ResourceLoader.LookupString(37676);
             item.IsCheckable = true;
             item.IsChecked = Settings.HideOnStart;
-            item.Click += this.OnToggleHideOnStart___;
+            item.Click += this.OnToggleHideOnStart;
             this.contextMenu.Items.Add(item);
 
             item = new MenuItem();
             item.Header = ResourceLoader.LookupString(37884);
             item.IsCheckable = true;
             item.IsChecked = Settings.ResetOnAlarm;
-            item.Click += this.OnToggleResetOnAlarm___;
+            item.Click += this.OnToggleResetOnAlarm;
             this.contextMenu.Items.Add(item);
 
             item = new MenuItem();
@@ -2387,7 +2387,7 @@ namespace App.Runtime
             item.IsEnabled = !Settings.ResetOnAlarm;
             item.IsCheckable = true;
             item.IsChecked = Settings.CountOverrun;
-            item.Click += this.OnToggleCountOverrun___;
+            item.Click += this.OnToggleCountOverrun;
             this.contextMenu.Items.Add(item);
 
             item = new MenuItem();
@@ -2395,28 +2395,28 @@ namespace App.Runtime
             item.IsEnabled = !Settings.ResetOnAlarm;
             item.IsCheckable = true;
             item.IsChecked = Settings.Repeat;
-            item.Click += this.OnToggleRepeat___;
+            item.Click += this.OnToggleRepeat;
             this.contextMenu.Items.Add(item);
 
             item = new MenuItem();
             item.Header = ResourceLoader.LookupString(37796);
             item.IsCheckable = true;
             item.IsChecked = Settings.ShowOnAlarm;
-            item.Click += this.OnToggleShowOnAlarm___;
+            item.Click += this.OnToggleShowOnAlarm;
             this.contextMenu.Items.Add(item);
 
             item = new MenuItem();
             item.Header = ResourceLoader.LookupString(37774);
             item.IsCheckable = true;
             item.IsChecked = Settings.BalloonOnAlarm;
-            item.Click += this.OnToggleBalloonOnAlarm___;
+            item.Click += this.OnToggleBalloonOnAlarm;
             this.contextMenu.Items.Add(item);
         }
 
         /// <summary>
         /// 表示形式とフォントのメニュー項目を追加する。
         /// </summary>
-        private void AddDisplayMenuItems___()
+        private void AddDisplayMenuItems()
         {
             MenuItem displayMenu = new MenuItem();
             displayMenu.Header = ResourceLoader.LookupString(37463);
@@ -2428,7 +2428,7 @@ namespace App.Runtime
             item.IsCheckable = true;
             item.IsChecked = MxApplication.eDisplayType.HMS == Settings.DisplayType;
             item.Tag = MxApplication.eDisplayType.HMS;
-            item.Click += this.OnDisplayTypeClick___;
+            item.Click += this.OnDisplayTypeClick;
             displayMenu.Items.Add(item);
 
             item = new MenuItem();
@@ -2439,7 +2439,7 @@ namespace App.Runtime
             item.IsCheckable = true;
             item.IsChecked = MxApplication.eDisplayType.MS == Settings.DisplayType;
             item.Tag = MxApplication.eDisplayType.MS;
-            item.Click += this.OnDisplayTypeClick___;
+            item.Click += this.OnDisplayTypeClick;
             displayMenu.Items.Add(item);
 
             item = new MenuItem();
@@ -2449,7 +2449,7 @@ namespace App.Runtime
             item.IsCheckable = true;
             item.IsChecked = MxApplication.eDisplayType.S == Settings.DisplayType;
             item.Tag = MxApplication.eDisplayType.S;
-            item.Click += this.OnDisplayTypeClick___;
+            item.Click += this.OnDisplayTypeClick;
             displayMenu.Items.Add(item);
             displayMenu.Items.Add(new Separator());
 
@@ -2478,7 +2478,7 @@ namespace App.Runtime
                 MenuItem fontItem = new MenuItem();
                 fontItem.Header = fontName;
                 fontItem.Tag = fontName;
-                fontItem.Click += this.OnFontClick___;
+                fontItem.Click += this.OnFontClick;
                 fontMenu.Items.Add(fontItem);
             }
         }
@@ -2486,7 +2486,7 @@ namespace App.Runtime
         /// <summary>
         /// ウィンドウ表示のメニュー項目を追加する。
         /// </summary>
-        private void AddWindowMenuItems___()
+        private void AddWindowMenuItems()
         {
             MenuItem windowMenu = new MenuItem();
             windowMenu.Header = ResourceLoader.LookupString(37412);
@@ -2497,7 +2497,7 @@ namespace App.Runtime
             item.InputGestureText = ResourceLoader.LookupString(37388);
             item.IsCheckable = true;
             item.IsChecked = !Settings.HideTitleBar;
-            item.Click += this.OnToggleTitleBar___;
+            item.Click += this.OnToggleTitleBar;
             windowMenu.Items.Add(item);
 
             item = new MenuItem();
@@ -2505,21 +2505,21 @@ namespace App.Runtime
             item.InputGestureText = ResourceLoader.LookupString(37625);
             item.IsCheckable = true;
             item.IsChecked = !Settings.HidePresetBar;
-            item.Click += this.OnTogglePresetBar___;
+            item.Click += this.OnTogglePresetBar;
             windowMenu.Items.Add(item);
             windowMenu.Items.Add(new Separator());
 
             item = new MenuItem();
             item.Header = ResourceLoader.LookupString(37605);
             item.InputGestureText = ResourceLoader.LookupString(37569);
-            item.Click += this.OnHideWindowClick___;
+            item.Click += this.OnHideWindowClick;
             windowMenu.Items.Add(item);
         }
 
         /// <summary>
         /// 実行プログラムのメニュー項目を追加する。
         /// </summary>
-        private void AddProgramMenuItems___()
+        private void AddProgramMenuItems()
         {
             MenuItem programMenu = new MenuItem();
             programMenu.Header = ResourceLoader.LookupString(37570);
@@ -2532,7 +2532,7 @@ namespace App.Runtime
             item.IsEnabled = 0 < Settings.Programs.Count;
             item.IsCheckable = true;
             item.IsChecked = Settings.RunPrograms;
-            item.Click += this.OnToggleRunPrograms___;
+            item.Click += this.OnToggleRunPrograms;
             programMenu.Items.Add(item);
             programMenu.Items.Add(new Separator());
 
@@ -2548,14 +2548,14 @@ namespace App.Runtime
                     // The index in Tag ties the item to its entry. It stays valid because the menu
                     // is rebuilt on every open.
                     item.Tag = index;
-                    item.Click += this.OnProgramItemClick___;
+                    item.Click += this.OnProgramItemClick;
                     programMenu.Items.Add(item);
                 }
 
                 programMenu.Items.Add(new Separator());
                 item = new MenuItem();
                 item.Header = ResourceLoader.LookupString(37545);
-                item.Click += this.OnClearPrograms___;
+                item.Click += this.OnClearPrograms;
                 programMenu.Items.Add(item);
                 return;
             }
@@ -2585,7 +2585,7 @@ namespace App.Runtime
         /// <summary>
         /// サウンドのメニュー項目を追加する。
         /// </summary>
-        private void AddSoundMenuItems___()
+        private void AddSoundMenuItems()
         {
             MenuItem soundMenu = new MenuItem();
             soundMenu.Header = ResourceLoader.LookupString(40291);
@@ -2598,7 +2598,7 @@ namespace App.Runtime
             item.IsEnabled = 0 < Settings.Sounds.Count || 0 < this.listSoundFiles.Count;
             item.IsCheckable = true;
             item.IsChecked = Settings.PlaySound;
-            item.Click += this.OnTogglePlaySound___;
+            item.Click += this.OnTogglePlaySound;
             soundMenu.Items.Add(item);
             soundMenu.Items.Add(new Separator());
 
@@ -2612,14 +2612,14 @@ namespace App.Runtime
                     item.IsCheckable = true;
                     item.IsChecked = sound.Enabled;
                     item.Tag = index;
-                    item.Click += this.OnSoundItemClick___;
+                    item.Click += this.OnSoundItemClick;
                     soundMenu.Items.Add(item);
                 }
 
                 soundMenu.Items.Add(new Separator());
                 item = new MenuItem();
                 item.Header = ResourceLoader.LookupString(37545);
-                item.Click += this.OnClearSounds___;
+                item.Click += this.OnClearSounds;
                 soundMenu.Items.Add(item);
                 return;
             }
@@ -2644,58 +2644,58 @@ namespace App.Runtime
             soundMenu.Items.Add(item);
         }
 
-        private void OnToggleWheelHook___(object sender, RoutedEventArgs e)
+        private void OnToggleWheelHook(object sender, RoutedEventArgs e)
         {
             Settings.WheelHook = !Settings.WheelHook;
         }
 
-        private void OnToggleHideOnStart___(object sender, RoutedEventArgs e)
+        private void OnToggleHideOnStart(object sender, RoutedEventArgs e)
         {
             Settings.HideOnStart = !Settings.HideOnStart;
         }
 
-        private void OnToggleRepeat___(object sender, RoutedEventArgs e)
+        private void OnToggleRepeat(object sender, RoutedEventArgs e)
         {
             Settings.Repeat = !Settings.Repeat;
         }
 
-        private void OnToggleResetOnAlarm___(object sender, RoutedEventArgs e)
+        private void OnToggleResetOnAlarm(object sender, RoutedEventArgs e)
         {
             Settings.ResetOnAlarm = !Settings.ResetOnAlarm;
         }
 
-        private void OnClearPrograms___(object sender, RoutedEventArgs e)
+        private void OnClearPrograms(object sender, RoutedEventArgs e)
         {
             Settings.Programs.Clear();
         }
 
-        private void OnClearSounds___(object sender, RoutedEventArgs e)
+        private void OnClearSounds(object sender, RoutedEventArgs e)
         {
             Settings.Sounds.Clear();
-            this.UpdateSoundFiles___();
+            this.UpdateSoundFiles();
         }
 
-        private void OnToggleBalloonOnAlarm___(object sender, RoutedEventArgs e)
+        private void OnToggleBalloonOnAlarm(object sender, RoutedEventArgs e)
         {
             Settings.BalloonOnAlarm = !Settings.BalloonOnAlarm;
         }
 
-        private void OnToggleRunPrograms___(object sender, RoutedEventArgs e)
+        private void OnToggleRunPrograms(object sender, RoutedEventArgs e)
         {
             Settings.RunPrograms = !Settings.RunPrograms;
         }
 
-        private void OnToggleShowOnAlarm___(object sender, RoutedEventArgs e)
+        private void OnToggleShowOnAlarm(object sender, RoutedEventArgs e)
         {
             Settings.ShowOnAlarm = !Settings.ShowOnAlarm;
         }
 
-        private void OnTogglePlaySound___(object sender, RoutedEventArgs e)
+        private void OnTogglePlaySound(object sender, RoutedEventArgs e)
         {
             Settings.PlaySound = !Settings.PlaySound;
         }
 
-        private void OnToggleControlKeyHook___(object sender, RoutedEventArgs e)
+        private void OnToggleControlKeyHook(object sender, RoutedEventArgs e)
         {
             Settings.ControlKeyHook = !Settings.ControlKeyHook;
         }
@@ -2703,7 +2703,7 @@ namespace App.Runtime
         /// <summary>
         /// プログラムの有効・無効を切り替える。
         /// </summary>
-        private void OnProgramItemClick___(object sender, RoutedEventArgs e)
+        private void OnProgramItemClick(object sender, RoutedEventArgs e)
         {
             MenuItem item = sender as MenuItem;
             int index = (int)item.Tag;
@@ -2713,7 +2713,7 @@ namespace App.Runtime
         /// <summary>
         /// 時刻表示のフォントを変更する。
         /// </summary>
-        private void OnFontClick___(object sender, RoutedEventArgs e)
+        private void OnFontClick(object sender, RoutedEventArgs e)
         {
             MenuItem item = sender as MenuItem;
             string fontName = (string)item.Tag;
@@ -2724,37 +2724,37 @@ namespace App.Runtime
         /// <summary>
         /// サウンドの有効・無効を切り替える。
         /// </summary>
-        private void OnSoundItemClick___(object sender, RoutedEventArgs e)
+        private void OnSoundItemClick(object sender, RoutedEventArgs e)
         {
             MenuItem item = sender as MenuItem;
             int index = (int)item.Tag;
             Settings.Sounds[index].Enabled = !Settings.Sounds[index].Enabled;
             // Toggling a saved sound rebuilds the playback list, so the change applies to the next
             // alarm.
-            this.UpdateSoundFiles___();
+            this.UpdateSoundFiles();
         }
 
-        private void OnToggleCountOverrun___(object sender, RoutedEventArgs e)
+        private void OnToggleCountOverrun(object sender, RoutedEventArgs e)
         {
             Settings.CountOverrun = !Settings.CountOverrun;
         }
 
-        private void OnToggleTitleBar___(object sender, RoutedEventArgs e)
+        private void OnToggleTitleBar(object sender, RoutedEventArgs e)
         {
             Settings.HideTitleBar = !Settings.HideTitleBar;
-            this.ApplyTitleBarVisibility___();
+            this.ApplyTitleBarVisibility();
         }
 
-        private void OnTogglePresetBar___(object sender, RoutedEventArgs e)
+        private void OnTogglePresetBar(object sender, RoutedEventArgs e)
         {
             Settings.HidePresetBar = !Settings.HidePresetBar;
-            this.ApplyPresetBarVisibility___();
+            this.ApplyPresetBarVisibility();
         }
 
         /// <summary>
         /// アプリケーションを終了する。
         /// </summary>
-        private void CloseApplication___(object sender, RoutedEventArgs e)
+        private void CloseApplication(object sender, RoutedEventArgs e)
         {
             // The tray icon is hidden before it is disposed, so it does not stay in the
             // notification area after exit.
@@ -2772,17 +2772,17 @@ namespace App.Runtime
         /// <summary>
         /// 表示形式のメニュー項目を処理する。
         /// </summary>
-        private void OnDisplayTypeClick___(object sender, RoutedEventArgs e)
+        private void OnDisplayTypeClick(object sender, RoutedEventArgs e)
         {
             MenuItem item = sender as MenuItem;
             MxApplication.eDisplayType displayType = (MxApplication.eDisplayType)item.Tag;
-            this.SetDisplayType___(displayType);
+            this.SetDisplayType(displayType);
         }
 
         /// <summary>
         /// クリップボードの文字列から時間・サウンド・プログラムを取り込む。
         /// </summary>
-        private void OnPaste___(object sender, RoutedEventArgs e)
+        private void OnPaste(object sender, RoutedEventArgs e)
         {
             if (!Clipboard.ContainsText())
             {
@@ -2810,32 +2810,32 @@ namespace App.Runtime
                 {
                     programs.Add(item);
                 }
-                else if (Regex.IsMatch(this.ToHalfWidth___(item), this.patternAnyTime))
+                else if (Regex.IsMatch(this.ToHalfWidth(item), this.patternAnyTime))
                 {
-                    times.Add(this.ToHalfWidth___(item));
+                    times.Add(this.ToHalfWidth(item));
                 }
             }
 
-            this.AddFiles___(sounds, programs, append);
+            this.AddFiles(sounds, programs, append);
             if (0 < times.Count)
             {
                 // Only the first time found is applied; the others are ignored.
-                this.ApplyTimeText___(times[0]);
+                this.ApplyTimeText(times[0]);
             }
         }
 
         /// <summary>
         /// ウィンドウを隠すメニュー項目を処理する。
         /// </summary>
-        private void OnHideWindowClick___(object sender, RoutedEventArgs e)
+        private void OnHideWindowClick(object sender, RoutedEventArgs e)
         {
-            this.HideWindow___();
+            this.HideWindow();
         }
 
         /// <summary>
         /// プリセットファイルが無ければ保存する。
         /// </summary>
-        private void SavePresets___()
+        private void SavePresets()
         {
             // Any failure while writing the preset file is ignored. Startup goes on with the
             // presets in memory.
@@ -2854,7 +2854,7 @@ namespace App.Runtime
         /// <summary>
         /// プリセットを読み込む。無ければ既定のプリセットを作成する。
         /// </summary>
-        private void LoadPresets___()
+        private void LoadPresets()
         {
             if (null != AppConfig.PresetFile && System.IO.File.Exists(AppConfig.PresetFile))
             {
@@ -2906,7 +2906,7 @@ namespace App.Runtime
         /// <summary>
         /// プリセットボタンを作成する。
         /// </summary>
-        private void CreatePresetButtons___()
+        private void CreatePresetButtons()
         {
             // The font is 5/8 of the button height. For example, a height of 24 gives 15.
             int fontSize = (int)Math.Round(this.presetList.ButtonHeight / 8d * 5d);
@@ -2928,16 +2928,16 @@ namespace App.Runtime
                 button.Height = this.presetList.ButtonHeight;
                 Grid.SetColumn(button, column++);
                 this.presetGrid.Children.Add(button);
-                button.Click += this.OnPresetClick___;
+                button.Click += this.OnPresetClick;
             }
         }
 
         /// <summary>
         /// 表示更新タイマーを処理する。
         /// </summary>
-        private void OnDisplayTimerTick___(object sender, EventArgs e)
+        private void OnDisplayTimerTick(object sender, EventArgs e)
         {
-            this.JudgeWheelUnit___();
+            this.JudgeWheelUnit();
             switch (this.state)
             {
                 case TimerState.Alarm:
@@ -2948,10 +2948,10 @@ namespace App.Runtime
                     // exceeds the display.
                     if (this.maxHms < this.spanRest)
                     {
-                        this.ResetTimer___(false);
+                        this.ResetTimer(false);
                     }
 
-                    this.UpdateRestTime___();
+                    this.UpdateRestTime();
                     break;
                 case TimerState.Stopped:
                 case TimerState.Paused:
@@ -2959,10 +2959,10 @@ namespace App.Runtime
                     // move the wheel highlight. Otherwise the timer stops itself.
                     if (!this.isMouseOverTime)
                     {
-                        this.EndVisualUpdate___();
+                        this.EndVisualUpdate();
                     }
 
-                    this.UpdateRestTime___();
+                    this.UpdateRestTime();
                     break;
                 case TimerState.Running:
                     this.spanRest = this.dtEnd - DateTime.Now;
@@ -2970,10 +2970,10 @@ namespace App.Runtime
                     // shows the alarm state.
                     if (this.spanRest <= TimeSpan.Zero)
                     {
-                        this.EndTimer___();
+                        this.EndTimer();
                     }
 
-                    this.UpdateRestTime___();
+                    this.UpdateRestTime();
                     break;
             }
         }
@@ -2981,7 +2981,7 @@ namespace App.Runtime
         /// <summary>
         /// ダブルクリック判定の期限切れを処理する。
         /// </summary>
-        private void OnDoubleClickTimerTick___(object sender, EventArgs e)
+        private void OnDoubleClickTimerTick(object sender, EventArgs e)
         {
             this.doubleClickTimer.Stop();
         }
@@ -2989,22 +2989,22 @@ namespace App.Runtime
         /// <summary>
         /// キー入力の確定待ちの期限切れを処理する。
         /// </summary>
-        private void OnInputTimerTick___(object sender, EventArgs e)
+        private void OnInputTimerTick(object sender, EventArgs e)
         {
-            this.CommitInput___();
+            this.CommitInput();
         }
 
         /// <summary>
         /// 点滅を処理する。
         /// </summary>
-        private void OnBlinkTimerTick___(object sender, EventArgs e)
+        private void OnBlinkTimerTick(object sender, EventArgs e)
         {
             // On ticks 0, 2 and 4 the colours turn white; on odd ticks they return; on tick 6 the
             // blinking stops.
             if (6 == this.blinkCount)
             {
                 this.blinkTimer.Stop();
-                this.UpdateClockColor___();
+                this.UpdateClockColor();
             }
             else if (0 == this.blinkCount % 2)
             {
@@ -3013,7 +3013,7 @@ namespace App.Runtime
             }
             else
             {
-                this.UpdateClockColor___();
+                this.UpdateClockColor();
             }
 
             this.blinkCount++;
@@ -3035,19 +3035,19 @@ namespace App.Runtime
                 // The arrow and page keys act on key down so holding them repeats the step: 1 s
                 // for the arrows, 15 s for the page keys.
                 case Key.Down:
-                    this.DecreaseSeconds___(1);
+                    this.DecreaseSeconds(1);
                     e.Handled = true;
                     break;
                 case Key.Up:
-                    this.IncreaseSeconds___(1);
+                    this.IncreaseSeconds(1);
                     e.Handled = true;
                     break;
                 case Key.Next:
-                    this.DecreaseSeconds___(15);
+                    this.DecreaseSeconds(15);
                     e.Handled = true;
                     break;
                 case Key.Prior:
-                    this.IncreaseSeconds___(15);
+                    this.IncreaseSeconds(15);
                     e.Handled = true;
                     break;
             }
@@ -3066,34 +3066,34 @@ namespace App.Runtime
             switch (e.Key)
             {
                 case Key.F1:
-                    this.SetDisplayType___(MxApplication.eDisplayType.HMS);
+                    this.SetDisplayType(MxApplication.eDisplayType.HMS);
                     e.Handled = true;
                     break;
                 case Key.F2:
-                    this.SetDisplayType___(MxApplication.eDisplayType.MS);
+                    this.SetDisplayType(MxApplication.eDisplayType.MS);
                     e.Handled = true;
                     break;
                 case Key.F3:
-                    this.SetDisplayType___(MxApplication.eDisplayType.S);
+                    this.SetDisplayType(MxApplication.eDisplayType.S);
                     e.Handled = true;
                     break;
                 case Key.F4:
                     // F4 with a modifier such as Alt is consumed without hiding the window.
                     if (ModifierKeys.None == Keyboard.Modifiers)
                     {
-                        this.HideWindow___();
+                        this.HideWindow();
                     }
 
                     e.Handled = true;
                     break;
                 case Key.Space:
                 case Key.F5:
-                    this.ToggleTimer___();
+                    this.ToggleTimer();
                     e.Handled = true;
                     break;
                 case Key.Home:
                 case Key.F6:
-                    this.ResetTimer___(true);
+                    this.ResetTimer(true);
                     e.Handled = true;
                     break;
                 case Key.System:
@@ -3101,7 +3101,7 @@ namespace App.Runtime
                     // Alt+F10 opens the menu.
                     if (Key.F10 == e.SystemKey)
                     {
-                        this.ShowContextMenu___();
+                        this.ShowContextMenu();
                     }
 
                     e.Handled = true;
@@ -3109,17 +3109,17 @@ namespace App.Runtime
                 case Key.F10:
                     if (ModifierKeys.Shift == Keyboard.Modifiers)
                     {
-                        this.ShowContextMenu___();
+                        this.ShowContextMenu();
                     }
 
                     e.Handled = true;
                     break;
                 case Key.F11:
-                    this.OnToggleTitleBar___(null, null);
+                    this.OnToggleTitleBar(null, null);
                     e.Handled = true;
                     break;
                 case Key.F12:
-                    this.OnTogglePresetBar___(null, null);
+                    this.OnTogglePresetBar(null, null);
                     e.Handled = true;
                     break;
                 // Left and Right are consumed so they do not move focus between the preset
@@ -3129,19 +3129,19 @@ namespace App.Runtime
                     e.Handled = true;
                     break;
                 case Key.Escape:
-                    this.CloseApplication___(null, null);
+                    this.CloseApplication(null, null);
                     e.Handled = true;
                     break;
                 case Key.Return:
                     if (TimerState.Entry == this.state)
                     {
-                        this.CommitInput___();
+                        this.CommitInput();
                     }
 
                     e.Handled = true;
                     break;
                 case Key.Back:
-                    this.InputChar___('B');
+                    this.InputChar('B');
                     e.Handled = true;
                     break;
                 case Key.NumPad0:
@@ -3156,12 +3156,12 @@ namespace App.Runtime
                 case Key.NumPad9:
                     // Number pad keys are consecutive, so NumPad7 minus NumPad0 gives 7, which
                     // becomes '7'.
-                    this.InputChar___((char)('0' + (e.Key - Key.NumPad0)));
+                    this.InputChar((char)('0' + (e.Key - Key.NumPad0)));
                     e.Handled = true;
                     break;
                 case Key.Decimal:
                 case Key.Oem1:
-                    this.InputChar___(':');
+                    this.InputChar(':');
                     e.Handled = true;
                     break;
                 case Key.D0:
@@ -3169,11 +3169,11 @@ namespace App.Runtime
                     {
                         // 0 without modifiers truncates the seconds instead of starting a
                         // zero-length timer.
-                        this.TruncateSeconds___();
+                        this.TruncateSeconds();
                     }
                     else if (ModifierKeys.Shift == (Keyboard.Modifiers & ModifierKeys.Shift))
                     {
-                        this.InputChar___('0');
+                        this.InputChar('0');
                     }
 
                     e.Handled = true;
@@ -3193,11 +3193,11 @@ namespace App.Runtime
                     {
                         // Without a modifier a digit starts that many minutes at once. With Shift
                         // it types the digit.
-                        this.SetTimer___(new TimeSpan(0, digit, 0), true);
+                        this.SetTimer(new TimeSpan(0, digit, 0), true);
                     }
                     else if (ModifierKeys.Shift == (Keyboard.Modifiers & ModifierKeys.Shift))
                     {
-                        this.InputChar___((char)('0' + digit));
+                        this.InputChar((char)('0' + digit));
                     }
 
                     e.Handled = true;
@@ -3205,13 +3205,13 @@ namespace App.Runtime
                 case Key.V:
                     if (ModifierKeys.Control == (Keyboard.Modifiers & ModifierKeys.Control))
                     {
-                        this.OnPaste___(null, null);
+                        this.OnPaste(null, null);
                     }
                     else
                     {
                         // V alone starts 31 minutes, the same value its place after U in the
                         // letter series would give; Ctrl+V pastes instead.
-                        this.SetTimer___(new TimeSpan(0, 31, 0), true);
+                        this.SetTimer(new TimeSpan(0, 31, 0), true);
                     }
 
                     e.Handled = true;
@@ -3242,7 +3242,7 @@ namespace App.Runtime
                 case Key.Y:
                 case Key.Z:
                     // 英字キーはAの10分から順に1分ずつ長い時間で開始する。
-                    this.SetTimer___(new TimeSpan(0, 10 + (e.Key - Key.A), 0), true);
+                    this.SetTimer(new TimeSpan(0, 10 + (e.Key - Key.A), 0), true);
                     e.Handled = true;
                     break;
             }
@@ -3346,7 +3346,7 @@ namespace App.Runtime
                     // During the alarm either button clears it.
                     if (MouseButton.Left == e.ChangedButton || MouseButton.Right == e.ChangedButton)
                     {
-                        this.ResetTimer___(true);
+                        this.ResetTimer(true);
                     }
 
                     break;
@@ -3355,34 +3355,34 @@ namespace App.Runtime
                     {
                         if (TimeSpan.Zero < this.spanSetting)
                         {
-                            this.StartTimer___();
+                            this.StartTimer();
                         }
                     }
                     else if (MouseButton.Right == e.ChangedButton)
                     {
-                        this.ShowContextMenu___();
+                        this.ShowContextMenu();
                     }
 
                     break;
                 case TimerState.Paused:
                     if (MouseButton.Left == e.ChangedButton)
                     {
-                        this.ResumeTimer___();
+                        this.ResumeTimer();
                     }
                     else if (MouseButton.Right == e.ChangedButton)
                     {
-                        this.ResetTimer___(true);
+                        this.ResetTimer(true);
                     }
 
                     break;
                 case TimerState.Running:
                     if (MouseButton.Left == e.ChangedButton)
                     {
-                        this.PauseTimer___();
+                        this.PauseTimer();
                     }
                     else if (MouseButton.Right == e.ChangedButton)
                     {
-                        this.ResetTimer___(true);
+                        this.ResetTimer(true);
                     }
 
                     break;
@@ -3407,7 +3407,7 @@ namespace App.Runtime
                 return;
             }
 
-            this.JudgeThisScreenInfo___();
+            this.JudgeThisScreenInfo();
             if (this.ActualHeight < 1d || this.ActualWidth < 1d || WindowState.Normal != this.WindowState)
             {
                 return;
@@ -3461,7 +3461,7 @@ namespace App.Runtime
             this.minimizeButton.Tag = this.activeTag;
             // While active the window gets keys and the wheel directly, so the global hooks are
             // removed.
-            this.ReleaseHooks___();
+            this.ReleaseHooks();
             base.OnActivated(e);
         }
 
@@ -3475,7 +3475,7 @@ namespace App.Runtime
             this.minimizeButton.Tag = null;
             // The hooks are installed only while the window is inactive, so Ctrl presses and the
             // wheel over the time still reach it from elsewhere.
-            this.SetupHooks___();
+            this.SetupHooks();
             base.OnDeactivated(e);
         }
 
@@ -3520,17 +3520,17 @@ namespace App.Runtime
                     {
                         programs.Add(item);
                     }
-                    else if (Regex.IsMatch(this.ToHalfWidth___(item), this.patternAnyTime, RegexOptions.IgnoreCase))
+                    else if (Regex.IsMatch(this.ToHalfWidth(item), this.patternAnyTime, RegexOptions.IgnoreCase))
                     {
-                        times.Add(this.ToHalfWidth___(item));
+                        times.Add(this.ToHalfWidth(item));
                     }
                 }
             }
 
-            this.AddFiles___(sounds, programs, append);
+            this.AddFiles(sounds, programs, append);
             if (0 < times.Count)
             {
-                this.ApplyTimeText___(times[0]);
+                this.ApplyTimeText(times[0]);
             }
         }
 
@@ -3556,41 +3556,41 @@ namespace App.Runtime
             // visible display.
             if (0 < AppConfig.StartSeconds && AppConfig.AutoStart)
             {
-                this.StartTimer___();
+                this.StartTimer();
             }
         }
 
         /// <summary>
         /// 少し待ってからウィンドウをアクティブにする。
         /// </summary>
-        private void WaitAndActivate___(object state)
+        private void WaitAndActivate(object state)
         {
             Thread.Sleep(100);
-            this.Dispatcher.Invoke(new Action(this.ActivateOnDispatcher___));
+            this.Dispatcher.Invoke(new Action(this.ActivateOnDispatcher));
         }
 
         /// <summary>
         /// ウィンドウをアクティブにして最前面を解除する。
         /// </summary>
-        private void ActivateOnDispatcher___()
+        private void ActivateOnDispatcher()
         {
-            this.ForceActivate___();
+            this.ForceActivate();
             this.Topmost = false;
         }
 
         /// <summary>
         /// 少し待ってからメニューを開いている数を減らす。
         /// </summary>
-        private void WaitAndDecrement___(object state)
+        private void WaitAndDecrement(object state)
         {
             Thread.Sleep(100);
-            this.Dispatcher.Invoke(new Action(DecrementMenuOpenCount___));
+            this.Dispatcher.Invoke(new Action(DecrementMenuOpenCount));
         }
 
         /// <summary>
         /// メニューを開いている数を減らす。
         /// </summary>
-        private static void DecrementMenuOpenCount___()
+        private static void DecrementMenuOpenCount()
         {
             Interlocked.Decrement(ref initializationCount);
         }

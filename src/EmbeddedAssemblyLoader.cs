@@ -15,14 +15,14 @@ namespace App.Runtime
         /// </summary>
         public static void RegisterResolver()
         {
-            AppDomain.CurrentDomain.AssemblyResolve += OnAssemblyResolve___;
+            AppDomain.CurrentDomain.AssemblyResolve += OnAssemblyResolve;
         }
 
         /// <summary>
         /// Returns the assembly stored as the resource named after the requested assembly's simple
         /// name plus ".dll", or null when there is none.
         /// </summary>
-        private static Assembly OnAssemblyResolve___(object sender, ResolveEventArgs args)
+        private static Assembly OnAssemblyResolve(object sender, ResolveEventArgs args)
         {
             string resourceName = new AssemblyName(args.Name).Name + ".dll";
             using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName))

@@ -16,7 +16,7 @@ namespace App.Runtime
         /// </summary>
         static Settings()
         {
-            SetDefaults___();
+            SetDefaults();
         }
 
         /// <summary>
@@ -137,7 +137,7 @@ namespace App.Runtime
         /// </summary>
         public static void Load()
         {
-            SetDefaults___();
+            SetDefaults();
             try
             {
                 XElement root = XElement.Load(FilePath);
@@ -160,8 +160,8 @@ namespace App.Runtime
 
                 LastTime = (TimeSpan?)root.Element("LastTime") ?? LastTime;
                 FontName = (string)root.Element("FontFamily");
-                ReadFiles___(root, "Sound", Sounds);
-                ReadFiles___(root, "Program", Programs);
+                ReadFiles(root, "Sound", Sounds);
+                ReadFiles(root, "Program", Programs);
                 foreach (XElement element in root.Elements("Bounds"))
                 {
                     WindowBounds bounds = ScreenLayout.GetBounds((int)element.Attribute("ScreenWidth"), (int)element.Attribute("ScreenHeight"));
@@ -171,7 +171,7 @@ namespace App.Runtime
             catch
             {
                 // A file that can't be read or parsed counts as none.
-                SetDefaults___();
+                SetDefaults();
             }
         }
 
@@ -201,8 +201,8 @@ namespace App.Runtime
                 root.Add(new XElement("FontFamily", FontName));
             }
 
-            WriteFiles___(root, "Sound", Sounds);
-            WriteFiles___(root, "Program", Programs);
+            WriteFiles(root, "Sound", Sounds);
+            WriteFiles(root, "Program", Programs);
             foreach (KeyValuePair<Size, WindowBounds> pair in ScreenLayout)
             {
                 root.Add(new XElement(
@@ -222,7 +222,7 @@ namespace App.Runtime
         /// <summary>
         /// Sets every setting to its default.
         /// </summary>
-        private static void SetDefaults___()
+        private static void SetDefaults()
         {
             WheelHook = false;
             ControlKeyHook = false;
@@ -247,7 +247,7 @@ namespace App.Runtime
         /// <summary>
         /// Reads the entries of one list.
         /// </summary>
-        private static void ReadFiles___(XElement root, string name, SoundFileList files)
+        private static void ReadFiles(XElement root, string name, SoundFileList files)
         {
             foreach (XElement element in root.Elements(name))
             {
@@ -261,7 +261,7 @@ namespace App.Runtime
         /// <summary>
         /// Writes the entries of one list.
         /// </summary>
-        private static void WriteFiles___(XElement root, string name, SoundFileList files)
+        private static void WriteFiles(XElement root, string name, SoundFileList files)
         {
             foreach (SoundFile file in files)
             {

@@ -11,32 +11,32 @@ namespace MxApplication.Properties
         /// <summary>
         /// Gets the program's icon.
         /// </summary>
-        public static Icon AppIcon { get; } = LoadIcon___("AppIcon.ico");
+        public static Icon AppIcon { get; } = LoadIcon("AppIcon.ico");
 
         /// <summary>
         /// Gets the icon during the alarm.
         /// </summary>
-        public static Icon AlarmIcon { get; } = LoadIcon___("AlarmIcon.ico");
+        public static Icon AlarmIcon { get; } = LoadIcon("AlarmIcon.ico");
 
         /// <summary>
         /// Gets the icon while stopped.
         /// </summary>
-        public static Icon StoppedIcon { get; } = LoadIcon___("StoppedIcon.ico");
+        public static Icon StoppedIcon { get; } = LoadIcon("StoppedIcon.ico");
 
         /// <summary>
         /// Gets the icon while paused.
         /// </summary>
-        public static Icon PausedIcon { get; } = LoadIcon___("PausedIcon.ico");
+        public static Icon PausedIcon { get; } = LoadIcon("PausedIcon.ico");
 
         /// <summary>
         /// Gets the icon while running.
         /// </summary>
-        public static Icon RunningIcon { get; } = LoadIcon___("RunningIcon.ico");
+        public static Icon RunningIcon { get; } = LoadIcon("RunningIcon.ico");
 
         /// <summary>
         /// Reads an embedded icon.
         /// </summary>
-        private static Icon LoadIcon___(string fileName)
+        private static Icon LoadIcon(string fileName)
         {
             using (Stream stream = typeof(Resources).Assembly.GetManifestResourceStream("MxApplication.Properties." + fileName))
             {
