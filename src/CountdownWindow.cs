@@ -125,7 +125,7 @@ namespace App.Runtime
         /// <summary>
         /// 仮想キーフックのアプリケーションコールバック。
         /// </summary>
-        private NativeMethods.HookProcedure keybordCallbackProc;
+        private NativeMethods.HookProcedure keyboardCallbackProc;
 
         /// <summary>
         /// マウスホイールフックのアプリケーションコールバック。
@@ -377,7 +377,7 @@ namespace App.Runtime
             this.UseLayoutRounding = true;
             // The scroll viewer style is registered first because the context menu and menu item
             // templates look it up by key with FindResource.
-            this.CreateScrollViewerStyled();
+            this.CreateScrollViewerStyle();
             this.AlterContextMenu();
             this.CreateMenuItemStyle();
             this.CreateMenuItemSeparatorStyle();
@@ -643,7 +643,7 @@ namespace App.Runtime
         /// <summary>
         /// スクロールビューワのスタイルを作成する。
         /// </summary>
-        private void CreateScrollViewerStyled()
+        private void CreateScrollViewerStyle()
         {
             Style style = new Style(typeof(ScrollViewer));
             // Horizontal scrolling is hidden and vertical appears only when needed, so a long font
@@ -744,8 +744,8 @@ namespace App.Runtime
             {
                 // The delegate is kept in a field so the garbage collector cannot free it while
                 // native code still calls it through the hook.
-                this.keybordCallbackProc = new NativeMethods.HookProcedure(this.KeybordHookProc);
-                hookVkeyCapture = NativeMethods.SetWindowsHookEx(WhKeyboardLowLevel, this.keybordCallbackProc, global::ModuleHandle.GetModuleHandle(Process.GetCurrentProcess().MainModule.ModuleName), 0u);
+                this.keyboardCallbackProc = new NativeMethods.HookProcedure(this.KeyboardHookProc);
+                hookVkeyCapture = NativeMethods.SetWindowsHookEx(WhKeyboardLowLevel, this.keyboardCallbackProc, global::ModuleHandle.GetModuleHandle(Process.GetCurrentProcess().MainModule.ModuleName), 0u);
             }
 
             if (IntPtr.Zero == hookMouseWheel)
@@ -800,7 +800,7 @@ namespace App.Runtime
                         // The wheel delta is in the high word of MouseData, so it is shifted down
                         // by 16. Casting to int first keeps its sign, so a downward notch gives
                         // -120.
-                        this.OnMouseWheel(null, new MouseWheelEventArgs(Mouse.PrimaryDevice, (int)mouseInfo.Time, (int)mouseInfo.MouseData >> 16));
+                        this.OnTimeMouseWheel(null, new MouseWheelEventArgs(Mouse.PrimaryDevice, (int)mouseInfo.Time, (int)mouseInfo.MouseData >> 16));
                         if (Settings.WheelHook && !this.IsActive)
                         {
                             this.BringToFront();
@@ -821,7 +821,7 @@ namespace App.Runtime
         /// <summary>
         /// キーコードを処理する。
         /// </summary>
-        private IntPtr KeybordHookProc(int nCode, IntPtr wParam, IntPtr lParam)
+        private IntPtr KeyboardHookProc(int nCode, IntPtr wParam, IntPtr lParam)
         {
             KeyboardHookData keyInfo = new KeyboardHookData();
             keyInfo = (KeyboardHookData)Marshal.PtrToStructure(lParam, keyInfo.GetType());
@@ -934,7 +934,7 @@ namespace App.Runtime
         /// <summary>
         /// マウスホイールで時間を増減する。
         /// </summary>
-        private void OnMouseWheel(object sender, MouseWheelEventArgs e)
+        private void OnTimeMouseWheel(object sender, MouseWheelEventArgs e)
         {
             TimeSpan delta;
             switch (this.wheelUnit)
@@ -1207,7 +1207,7 @@ namespace App.Runtime
             this.doubleClickTimer.Tick += this.OnDoubleClickTimerTick;
             this.inputTimer.Tick += this.OnInputTimerTick;
             this.blinkTimer.Tick += this.OnBlinkTimerTick;
-            this.timeText.MouseWheel += this.OnMouseWheel;
+            this.timeText.MouseWheel += this.OnTimeMouseWheel;
             this.timeText.MouseLeave += this.OnTimeMouseLeave;
             this.timeText.MouseEnter += this.OnTimeMouseEnter;
             this.contextMenu.Closed += this.OnContextMenuClosed;
