@@ -70,7 +70,7 @@ namespace App.Runtime
         /// <summary>
         /// コンテキストメニューを開いている数。
         /// </summary>
-        private static int initializationCount = 0;
+        private static int menuOpenCount = 0;
 
         /// <summary>
         /// 初期化済みを示す論理値。
@@ -404,14 +404,14 @@ namespace App.Runtime
             borderFactory.SetValue(Border.PaddingProperty, new Thickness(2));
             borderFactory.SetValue(Border.CornerRadiusProperty, new CornerRadius(4));
 
-            FrameworkElementFactory scrollViewrFactory = new FrameworkElementFactory(typeof(ScrollViewer), ResourceLoader.LookupString(38372));
-            scrollViewrFactory.SetValue(ScrollViewer.CanContentScrollProperty, true);
-            scrollViewrFactory.SetValue(FrameworkElement.StyleProperty, this.FindResource(ResourceLoader.LookupString(38369)) as Style);
-            FrameworkElementFactory itemPatternFactory = new FrameworkElementFactory(typeof(StackPanel));
-            itemPatternFactory.SetValue(Panel.IsItemsHostProperty, true);
+            FrameworkElementFactory scrollViewerFactory = new FrameworkElementFactory(typeof(ScrollViewer), ResourceLoader.LookupString(38372));
+            scrollViewerFactory.SetValue(ScrollViewer.CanContentScrollProperty, true);
+            scrollViewerFactory.SetValue(FrameworkElement.StyleProperty, this.FindResource(ResourceLoader.LookupString(38369)) as Style);
+            FrameworkElementFactory itemsHostFactory = new FrameworkElementFactory(typeof(StackPanel));
+            itemsHostFactory.SetValue(Panel.IsItemsHostProperty, true);
 
-            scrollViewrFactory.AppendChild(itemPatternFactory);
-            borderFactory.AppendChild(scrollViewrFactory);
+            scrollViewerFactory.AppendChild(itemsHostFactory);
+            borderFactory.AppendChild(scrollViewerFactory);
 
             ControlTemplate controlTemplate = new ControlTemplate(typeof(ContextMenu));
             controlTemplate.VisualTree = borderFactory;
@@ -626,13 +626,13 @@ namespace App.Runtime
             menuItemTemplate.Triggers.Add(subMenuItemTrigger);
 
             // チェック済みで無効状態
-            var isCheckedEnabledMultiTrigger = new MultiTrigger();
-            isCheckedEnabledMultiTrigger.Conditions.Add(new Condition(MenuItem.IsCheckedProperty, true));
-            isCheckedEnabledMultiTrigger.Conditions.Add(new Condition(UIElement.IsEnabledProperty, false));
-            isCheckedEnabledMultiTrigger.Setters.Add(new Setter(Control.BackgroundProperty, this.FindResource(ResourceLoader.LookupString(38051)) as Brush, ResourceLoader.LookupString(37967)));
-            isCheckedEnabledMultiTrigger.Setters.Add(new Setter(Control.BorderBrushProperty, this.FindResource(ResourceLoader.LookupString(38350)) as Brush, ResourceLoader.LookupString(37967)));
-            isCheckedEnabledMultiTrigger.Setters.Add(new Setter(Shape.StrokeProperty, this.FindResource(ResourceLoader.LookupString(38082)) as Brush, ResourceLoader.LookupString(37948)));
-            menuItemTemplate.Triggers.Add(isCheckedEnabledMultiTrigger);
+            var checkedDisabledTrigger = new MultiTrigger();
+            checkedDisabledTrigger.Conditions.Add(new Condition(MenuItem.IsCheckedProperty, true));
+            checkedDisabledTrigger.Conditions.Add(new Condition(UIElement.IsEnabledProperty, false));
+            checkedDisabledTrigger.Setters.Add(new Setter(Control.BackgroundProperty, this.FindResource(ResourceLoader.LookupString(38051)) as Brush, ResourceLoader.LookupString(37967)));
+            checkedDisabledTrigger.Setters.Add(new Setter(Control.BorderBrushProperty, this.FindResource(ResourceLoader.LookupString(38350)) as Brush, ResourceLoader.LookupString(37967)));
+            checkedDisabledTrigger.Setters.Add(new Setter(Shape.StrokeProperty, this.FindResource(ResourceLoader.LookupString(38082)) as Brush, ResourceLoader.LookupString(37948)));
+            menuItemTemplate.Triggers.Add(checkedDisabledTrigger);
 
             style.Setters.Add(new Setter(Control.TemplateProperty, menuItemTemplate));
 
@@ -785,14 +785,14 @@ namespace App.Runtime
             if (0 == nCode)
             {
                 NativeMethods.PhysicalToLogicalPoint(mouseInfo.Point);
-                Rect dialogRect = new Rect(this.Left, this.Top, this.ActualWidth, this.ActualHeight);
+                Rect windowRect = new Rect(this.Left, this.Top, this.ActualWidth, this.ActualHeight);
                 Point hookPoint = new Point(mouseInfo.Point.X, mouseInfo.Point.Y);
                 // Only wheel messages whose point lies inside the window rectangle are considered.
                 // The point is compared in the same units as Left and Top.
-                if (dialogRect.Contains(hookPoint) && WmMouseWheel == wParam.ToInt32())
+                if (windowRect.Contains(hookPoint) && WmMouseWheel == wParam.ToInt32())
                 {
-                    Point getPoint = Mouse.GetPosition(this);
-                    HitTestResult hit = VisualTreeHelper.HitTest(this, getPoint);
+                    Point mousePoint = Mouse.GetPosition(this);
+                    HitTestResult hit = VisualTreeHelper.HitTest(this, mousePoint);
                     // Only a hit on the time text turns the wheel into a time change. Wheeling
                     // over buttons or the title passes through to other windows.
                     if ((null != hit) && ((object)this.timeText == (object)hit.VisualHit))
@@ -2318,7 +2318,7 @@ namespace App.Runtime
         {
             // While this is above zero, key handling ignores input, so menu keys do not also act
             // on the timer.
-            Interlocked.Increment(ref initializationCount);
+            Interlocked.Increment(ref menuOpenCount);
             this.AddBehaviorMenuItems();
             this.contextMenu.Items.Add(new Separator());
 
@@ -3025,7 +3025,7 @@ namespace App.Runtime
         protected override void OnKeyDown(KeyEventArgs e)
         {
             // Keys are ignored while a context menu is open or has just closed.
-            if (0 != initializationCount)
+            if (0 != menuOpenCount)
             {
                 return;
             }
@@ -3058,7 +3058,7 @@ namespace App.Runtime
         /// </summary>
         protected override void OnKeyUp(KeyEventArgs e)
         {
-            if (0 != initializationCount)
+            if (0 != menuOpenCount)
             {
                 return;
             }
@@ -3592,7 +3592,7 @@ namespace App.Runtime
         /// </summary>
         private static void DecrementMenuOpenCount()
         {
-            Interlocked.Decrement(ref initializationCount);
+            Interlocked.Decrement(ref menuOpenCount);
         }
     }
 }
