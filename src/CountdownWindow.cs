@@ -780,8 +780,7 @@ namespace App.Runtime
         {
             // The structure is read before nCode is checked. Only nCode 0 means the message may be
             // processed.
-            MouseHookData mouseInfo = new MouseHookData();
-            mouseInfo = (MouseHookData)Marshal.PtrToStructure(lParam, mouseInfo.GetType());
+            MouseHookData mouseInfo = Marshal.PtrToStructure<MouseHookData>(lParam);
             if (0 == nCode)
             {
                 NativeMethods.PhysicalToLogicalPoint(mouseInfo.Point);
@@ -795,7 +794,7 @@ namespace App.Runtime
                     HitTestResult hit = VisualTreeHelper.HitTest(this, mousePoint);
                     // Only a hit on the time text turns the wheel into a time change. Wheeling
                     // over buttons or the title passes through to other windows.
-                    if ((null != hit) && ((object)this.timeText == (object)hit.VisualHit))
+                    if ((null != hit) && (this.timeText == hit.VisualHit))
                     {
                         // The wheel delta is in the high word of MouseData, so it is shifted down
                         // by 16. Casting to int first keeps its sign, so a downward notch gives
@@ -823,8 +822,7 @@ namespace App.Runtime
         /// </summary>
         private IntPtr KeyboardHookProc(int nCode, IntPtr wParam, IntPtr lParam)
         {
-            KeyboardHookData keyInfo = new KeyboardHookData();
-            keyInfo = (KeyboardHookData)Marshal.PtrToStructure(lParam, keyInfo.GetType());
+            KeyboardHookData keyInfo = Marshal.PtrToStructure<KeyboardHookData>(lParam);
             // Only key release counts. Holding Ctrl with auto-repeat therefore adds one press, not
             // many.
             if (0 == nCode && WmKeyUp == wParam.ToInt32())
@@ -1127,7 +1125,7 @@ namespace App.Runtime
 
             // The pointer size tells a 64-bit process (8 bytes) from a 32-bit one (4 bytes).
             this.Title = string.Concat(this.appName, ResourceLoader.LookupString(36979), this.versionText, ResourceLoader.LookupString(36979), (8 == IntPtr.Size) ? this.bit64Text : this.bit32Text);
-            this.titleText.Text = string.Concat(this.appName, ResourceLoader.LookupString(36979), this.versionText, ResourceLoader.LookupString(36979), (8 == IntPtr.Size) ? this.bit64Text : this.bit32Text);
+            this.titleText.Text = this.Title;
 
             this.displayTimer.Interval = this.displayInterval;
             this.doubleClickTimer.Interval = this.doubleClickSpan;
@@ -1512,7 +1510,7 @@ namespace App.Runtime
             WindowInteropHelper interopHelper = new WindowInteropHelper(Application.Current.MainWindow);
             // The screen is taken from the main window's handle, which is this window when it is
             // the main window.
-            this.thisScreen = (interopHelper == null) ? null : System.Windows.Forms.Screen.FromHandle(interopHelper.Handle);
+            this.thisScreen = System.Windows.Forms.Screen.FromHandle(interopHelper.Handle);
         }
 
         /// <summary>
@@ -2195,7 +2193,7 @@ namespace App.Runtime
             }
 
             // The row takes the preset button height, so buttons are never clipped.
-            row.Height = new GridLength((double)this.presetList.ButtonHeight, GridUnitType.Pixel);
+            row.Height = new GridLength(this.presetList.ButtonHeight, GridUnitType.Pixel);
             Settings.HidePresetBar = false;
         }
 
@@ -2281,7 +2279,7 @@ namespace App.Runtime
         {
             this.notifyIcon.BalloonTipIcon = System.Windows.Forms.ToolTipIcon.Info;
             this.notifyIcon.BalloonTipText = ResourceLoader.LookupString(36906) + DateTime.Now.ToString(ResourceLoader.LookupString(37115));
-            this.notifyIcon.BalloonTipTitle = ResourceLoader.LookupString(37197);
+            this.notifyIcon.BalloonTipTitle = this.appName;
             // The balloon is asked to show for 10,000 ms. The system may shorten or lengthen this.
             this.notifyIcon.ShowBalloonTip(10000);
         }
