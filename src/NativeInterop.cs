@@ -9,7 +9,7 @@ namespace App.Runtime;
 /// Negative offsets select fixed window fields, as opposed to zero or positive offsets into the
 /// window's extra bytes.
 /// </summary>
-internal enum SignedStatusCode : int
+internal enum WindowLongIndex : int
 {
     WindowProcedure = -4,
     InstanceHandle = -6,
@@ -24,7 +24,7 @@ internal enum SignedStatusCode : int
 /// Several members share a value, for example FrameWidth and SizeFrameWidth are both 32, so
 /// converting a value to its name returns whichever one the runtime picks.
 /// </summary>
-internal enum WindowMessageKind : int
+internal enum SystemMetric : int
 {
     ScreenWidth = 0,
     ScreenHeight = 1,
@@ -120,7 +120,7 @@ internal enum WindowMessageKind : int
 /// Aliased values, such as the two 97 entries and the keyboard-cue and menu-underline pairs at 4106
 /// and 4107, mean a switch over this enum cannot list both names of a pair.
 /// </summary>
-internal enum ErrorKind : int
+internal enum SystemParametersInfoAction : int
 {
     GetBeep = 1,
     SetBeep = 2,
@@ -410,7 +410,7 @@ internal enum ImageKind : int
 }
 
 [Flags]
-internal enum ProcessAccessFlags : uint
+internal enum ClassStyles : uint
 {
     VerticalRedraw = 1u,
     HorizontalRedraw = 2u,
@@ -433,7 +433,7 @@ internal enum ProcessAccessFlags : uint
 /// values past int range need this uint base.
 /// </summary>
 [Flags]
-internal enum WindowClassStyle : uint
+internal enum WindowStyles : uint
 {
     Overlapped = 0u,
     Popup = 2147483648u,
@@ -474,7 +474,7 @@ internal enum WindowClassStyle : uint
     ChildWindow = 1073741824u,
 }
 
-internal enum CommandId : int
+internal enum WindowMessage : int
 {
     Null = 0,
     Create = 1,
@@ -613,7 +613,7 @@ internal enum CommandId : int
 }
 
 [Flags]
-internal enum ProcessCreationFlags : uint
+internal enum ExtendedWindowStyles : uint
 {
     None = 0u,
     DialogModalFrame = 1u,
@@ -654,7 +654,7 @@ internal enum ProcessCreationFlags : uint
     PaletteWindow = 392u,
 }
 
-internal enum ItemKind : int
+internal enum DeviceCapability : int
 {
     BitsPerPixel = 12,
     Planes = 14,
@@ -676,7 +676,7 @@ internal enum PermissionMask : uint
 /// DrawFrame and FrameChanged share 32, and NoOwnerZOrder and NoReposition share 512.
 /// </summary>
 [Flags]
-internal enum ControlStyleFlags : int
+internal enum WindowPositionFlags : int
 {
     AsyncWindowPosition = 16384,
     DeferErase = 8192,
@@ -695,7 +695,7 @@ internal enum ControlStyleFlags : int
     ShowWindow = 64,
 }
 
-internal enum SortOrder : int
+internal enum ShowWindowCommand : int
 {
     Hide = 0,
     ShowNormal = 1,
@@ -717,7 +717,7 @@ internal enum SortOrder : int
 /// Icon aliases Minimize and Zoom aliases Maximize. Separator and IsSecure are outside the 16-step
 /// command spacing.
 /// </summary>
-internal enum SystemCursorKind : int
+internal enum SystemCommand : int
 {
     Size = 61440,
     Move = 61456,
@@ -807,22 +807,22 @@ internal struct ClassTypeInfo
 }
 
 [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-internal struct NativeWindowClass
+internal struct CreateStruct
 {
+    public IntPtr CreateParameters;
     public IntPtr InstanceHandle;
-    public IntPtr IconHandle;
-    public IntPtr CursorHandle;
-    public IntPtr BackgroundBrush;
-    public int Width;
+    public IntPtr MenuHandle;
+    public IntPtr ParentHandle;
     public int Height;
-    public int X;
+    public int Width;
     public int Y;
-    public WindowClassStyle Style;
+    public int X;
+    public WindowStyles Style;
     [MarshalAs(UnmanagedType.LPWStr)]
-    public string MenuName;
+    public string WindowName;
     [MarshalAs(UnmanagedType.LPWStr)]
     public string ClassName;
-    public ProcessCreationFlags ExtendedStyle;
+    public ExtendedWindowStyles ExtendedStyle;
 }
 
 internal struct OverlappedLayout
@@ -870,7 +870,7 @@ internal struct SizeNative
     public IntPtr Height;
 }
 
-internal struct DeviceStateInfo
+internal struct WindowPosition
 {
     public IntPtr WindowHandle;
     public IntPtr InsertAfter;
@@ -886,13 +886,13 @@ internal struct DeviceStateInfo
 /// duration of the call that receives the struct.
 /// </summary>
 [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-internal struct WindowCreateInfo
+internal struct WindowClassEx
 {
     /// <summary>
     /// Expected to be set to the marshalled size of this struct before it is passed.
     /// </summary>
     public int Size;
-    public ProcessAccessFlags Style;
+    public ClassStyles Style;
     /// <summary>
     /// A delegate marshalled into a native structure becomes a function pointer; the delegate must
     /// be kept reachable for as long as native code may call it, or the garbage collector can
@@ -912,10 +912,10 @@ internal struct WindowCreateInfo
     public IntPtr SmallIconHandle;
 }
 
-internal struct Version
+internal struct UnsignedRatio
 {
-    public uint Major;
-    public uint Minor;
+    public uint Numerator;
+    public uint Denominator;
 }
 
 /// <summary>
@@ -924,12 +924,12 @@ internal struct Version
 /// total size.
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-internal struct PackedPropertyTable
+internal struct DwmTimingInfo
 {
     public int Size;
-    public Version FirstRatio;
+    public UnsignedRatio RefreshRate;
     public ulong Value1;
-    public Version SecondRatio;
+    public UnsignedRatio ComposeRate;
     public ulong Value2;
     public ulong Value3;
     public uint Count1;
@@ -972,13 +972,13 @@ internal struct PackedPropertyTable
 /// Native code calls this through a function pointer; any instance passed out must be kept alive,
 /// for example held in a field, for as long as the native side can call it.
 /// </summary>
-internal delegate IntPtr WindowProcedure(IntPtr hwnd, CommandId uMsg, IntPtr wParam, IntPtr lParam);
+internal delegate IntPtr WindowProcedure(IntPtr hwnd, WindowMessage uMsg, IntPtr wParam, IntPtr lParam);
 
 /// <summary>
 /// Setting handled to true marks the message as consumed, so the returned pointer is used as the
 /// result.
 /// </summary>
-internal delegate IntPtr MessageHookHandler(CommandId uMsg, IntPtr wParam, IntPtr lParam, out bool handled);
+internal delegate IntPtr MessageHookHandler(WindowMessage uMsg, IntPtr wParam, IntPtr lParam, out bool handled);
 
 internal enum TraceLevel : int
 {
