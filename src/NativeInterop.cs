@@ -980,7 +980,7 @@ internal delegate IntPtr WindowProcedure(IntPtr hwnd, WindowMessage uMsg, IntPtr
 /// </summary>
 internal delegate IntPtr MessageHookHandler(WindowMessage uMsg, IntPtr wParam, IntPtr lParam, out bool handled);
 
-internal enum TraceLevel : int
+internal enum AttributeCombination : int
 {
     And = 1,
     Or = 2,
@@ -1053,7 +1053,7 @@ internal enum ConnectionState : int
 }
 
 [Flags]
-internal enum BindFlags : uint
+internal enum ShellItemAttributes : uint
 {
     CanCopy = 1u,
     CanMove = 2u,
@@ -1099,7 +1099,7 @@ internal enum BindFlags : uint
     PropertyKeyMask = 2164539392u,
 }
 
-internal enum CreationMode : int
+internal enum FolderEnumerationFlags : int
 {
     CheckingForChildren = 16,
     Folders = 32,
@@ -1116,7 +1116,7 @@ internal enum CreationMode : int
 }
 
 [Flags]
-internal enum RegisterFlags : int
+internal enum DisplayNameFlags : int
 {
     Normal = 0,
     InFolder = 1,
@@ -1129,7 +1129,7 @@ internal enum RegisterFlags : int
 /// AllFields and the other members are single high bits that may be OR-ed with a column index in
 /// the low bits.
 /// </summary>
-internal enum HResultMask : uint
+internal enum ItemCompareHint : uint
 {
     Display = 0u,
     AllFields = 2147483648u,
@@ -1141,7 +1141,7 @@ internal enum HResultMask : uint
 /// Apart from NormalDisplay, the values set the top bit, so they exceed int range and need the uint
 /// base.
 /// </summary>
-internal enum ErrorCodeValue : uint
+internal enum DisplayNameKind : uint
 {
     NormalDisplay = 0u,
     ParentRelativeParsing = 2147581953u,
@@ -1182,20 +1182,20 @@ internal struct ProcessEntry
 [ComImport]
 [Guid("000214F2-0000-0000-C000-000000000046")]
 [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-internal interface IEnumComObject
+internal interface IEnumIDList
 {
     [MethodImpl(MethodImplOptions.PreserveSig)]
     HResult NextItems(uint count, out IntPtr item, out int fetched);
     [MethodImpl(MethodImplOptions.PreserveSig)]
     HResult SkipItems(uint count);
     void ResetEnumeration();
-    void Clone([MarshalAs(UnmanagedType.Interface)] out IEnumComObject ppenum);
+    void Clone([MarshalAs(UnmanagedType.Interface)] out IEnumIDList ppenum);
 }
 
 [ComImport]
 [Guid("2c1c7e2e-2d0e-4059-831e-1e6f82335c2e")]
 [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-internal interface IEnumComObjectArray
+internal interface IEnumObjects
 {
     /// <summary>
     /// The items array must hold at least count slots; SizeParamIndex 0 ties the marshalled length
@@ -1204,45 +1204,45 @@ internal interface IEnumComObjectArray
     void NextObjects(uint count, [In] ref Guid interfaceId, [Out] [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.IUnknown, SizeParamIndex = 0)] object[] items, out uint fetched);
     void SkipObjects(uint count);
     void ResetObjects();
-    IEnumComObjectArray Clone();
+    IEnumObjects Clone();
 }
 
 [ComImport]
 [Guid("92CA9DCD-5622-4bba-A805-5E9F541BD8C9")]
 [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-internal interface IDataObjectLookup
+internal interface IObjectArray
 {
-    uint GetFormatCount();
+    uint GetCount();
     [return: MarshalAs(UnmanagedType.IUnknown)]
-    object GetDataByIndex([In] uint index, [In] ref Guid interfaceId);
+    object GetAt([In] uint index, [In] ref Guid interfaceId);
 }
 
 /// <summary>
-/// Has its own GUID, so a query returns the writer's vtable, and redeclares the two inherited
+/// Has its own GUID, so a query returns the collection's vtable, and redeclares the two inherited
 /// methods with new, in the same order, so the COM vtable slots line up; reordering or dropping
 /// either shifts every later slot and calls the wrong native method.
 /// </summary>
 [ComImport]
 [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 [Guid("5632b1a4-e38a-400a-928a-d4cd63230295")]
-internal interface IDataObjectWriter : IDataObjectLookup
+internal interface IObjectCollection : IObjectArray
 {
     /// <summary>
     /// Must stay first and match the base declaration exactly to keep the vtable order.
     /// </summary>
-    new uint GetFormatCount();
+    new uint GetCount();
     [return: MarshalAs(UnmanagedType.IUnknown)]
-    new object GetDataByIndex([In] uint index, [In] ref Guid interfaceId);
-    void SetData([MarshalAs(UnmanagedType.IUnknown)] object item);
-    void CopyFrom(IDataObjectLookup source);
-    void Advise(uint index);
-    void Unadvise();
+    new object GetAt([In] uint index, [In] ref Guid interfaceId);
+    void AddObject([MarshalAs(UnmanagedType.IUnknown)] object item);
+    void AddFromArray(IObjectArray source);
+    void RemoveObjectAt(uint index);
+    void Clear();
 }
 
 [ComImport]
 [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 [Guid("886d8eeb-8cf2-4446-8d02-cdba1dbdcf99")]
-internal interface ITransactionStore
+internal interface IPropertyStore
 {
     uint GetEntryCount();
     PropertyKey GetEntry(uint index);
@@ -1262,7 +1262,7 @@ internal interface ITransactionStore
 [ComImport]
 [Guid("000214E6-0000-0000-C000-000000000046")]
 [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-internal interface IMonikerBinder
+internal interface IShellFolder
 {
     /// <summary>
     /// eaten and attributes are in/out: eaten reports how many characters were parsed, and
@@ -1270,7 +1270,7 @@ internal interface IMonikerBinder
     /// memory that the caller owns and must free.
     /// </summary>
     void ParseDisplayName([In] IntPtr owner, [In] IBindCtx bindContext, [In] [MarshalAs(UnmanagedType.LPWStr)] string displayName, [In] [Out] ref int eaten, out IntPtr itemList, [In] [Out] ref uint attributes);
-    IEnumComObject EnumerateMonikers([In] IntPtr owner, [In] CreationMode flags);
+    IEnumIDList EnumObjects([In] IntPtr owner, [In] FolderEnumerationFlags flags);
     [return: MarshalAs(UnmanagedType.Interface)]
     object BindToObject([In] IntPtr itemList, [In] IBindCtx bindContext, [In] ref Guid interfaceId);
     [return: MarshalAs(UnmanagedType.Interface)]
@@ -1280,28 +1280,28 @@ internal interface IMonikerBinder
     /// non-zero result here reports an ordering, not a failure.
     /// </summary>
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    HResult Reduce([In] IntPtr parameter, [In] IntPtr firstItem, [In] IntPtr secondItem);
+    HResult CompareIDs([In] IntPtr parameter, [In] IntPtr firstItem, [In] IntPtr secondItem);
     [return: MarshalAs(UnmanagedType.Interface)]
-    object GetObjectByName([In] IntPtr owner, [In] ref Guid interfaceId);
+    object CreateViewObject([In] IntPtr owner, [In] ref Guid interfaceId);
     /// <summary>
     /// attributes is in/out: set it to the mask of attributes wanted beforehand; on return it holds
     /// only those that apply to every one of the count items.
     /// </summary>
-    void CompareMonikers([In] uint count, [In] IntPtr itemList, [In] [Out] ref BindFlags attributes);
+    void GetAttributesOf([In] uint count, [In] IntPtr itemList, [In] [Out] ref ShellItemAttributes attributes);
     /// <summary>
     /// SizeParamIndex 1 ties the marshalled length of the item list to count.
     /// </summary>
     [return: MarshalAs(UnmanagedType.Interface)]
-    object IsRunningObject([In] IntPtr owner, [In] uint count, [In] [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.SysInt, SizeParamIndex = 1)] IntPtr[] itemList, [In] ref Guid interfaceId, [In] [Out] ref uint reserved);
+    object GetUIObjectOf([In] IntPtr owner, [In] uint count, [In] [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.SysInt, SizeParamIndex = 1)] IntPtr[] itemList, [In] ref Guid interfaceId, [In] [Out] ref uint reserved);
     /// <summary>
     /// name points at a caller-allocated native name record (264 bytes in a 32-bit process, 272 in a
     /// 64-bit one) that the call fills; a string it points to is native memory owned by the caller.
     /// </summary>
-    void RegisterObject([In] IntPtr itemList, [In] RegisterFlags flags, [In] IntPtr name);
+    void GetDisplayNameOf([In] IntPtr itemList, [In] DisplayNameFlags flags, [In] IntPtr name);
     /// <summary>
     /// newItemList is allocated natively and must be freed by the caller.
     /// </summary>
-    void RevokeObject([In] IntPtr owner, [In] IntPtr itemList, [In] [MarshalAs(UnmanagedType.LPWStr)] string name, [In] RegisterFlags flags, out IntPtr newItemList);
+    void SetNameOf([In] IntPtr owner, [In] IntPtr itemList, [In] [MarshalAs(UnmanagedType.LPWStr)] string name, [In] DisplayNameFlags flags, out IntPtr newItemList);
 }
 
 /// <summary>
@@ -1311,22 +1311,22 @@ internal interface IMonikerBinder
 [ComImport]
 [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 [Guid("43826d1e-e718-42ee-bc55-a1e261c37bfe")]
-internal interface IItemContainer
+internal interface IShellItem
 {
     [return: MarshalAs(UnmanagedType.Interface)]
     object BindItem(IBindCtx bindContext, [In] ref Guid handlerId, [In] ref Guid interfaceId);
-    IItemContainer GetParent();
+    IShellItem GetParent();
     [return: MarshalAs(UnmanagedType.LPWStr)]
-    string GetDisplayName(ErrorCodeValue nameKind);
+    string GetDisplayName(DisplayNameKind nameKind);
     /// <summary>
     /// Only the bits present in mask are guaranteed meaningful in the result.
     /// </summary>
-    BindFlags GetAttributes(BindFlags mask);
+    ShellItemAttributes GetAttributes(ShellItemAttributes mask);
     /// <summary>
     /// Returns zero when the two items compare as equal under the given hint, and otherwise a
     /// signed ordering.
     /// </summary>
-    int CompareItems(IItemContainer other, HResultMask hint);
+    int CompareItems(IShellItem other, ItemCompareHint hint);
 }
 
 /// <summary>
@@ -1335,17 +1335,17 @@ internal interface IItemContainer
 [ComImport]
 [Guid("B63EA76D-1F85-456F-A19C-48159EFA858B")]
 [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-internal interface IItemContainerV2
+internal interface IShellItemArray
 {
     [return: MarshalAs(UnmanagedType.Interface)]
     object BindItem(IBindCtx bindContext, [In] ref Guid handlerId, [In] ref Guid interfaceId);
     [return: MarshalAs(UnmanagedType.Interface)]
-    object GetItemByIndex(int flags, [In] ref Guid interfaceId);
+    object GetPropertyStore(int flags, [In] ref Guid interfaceId);
     [return: MarshalAs(UnmanagedType.Interface)]
-    object GetItemByKey([In] ref PropertyKey key, [In] ref Guid interfaceId);
-    uint GetItemAttributes(TraceLevel attributeFlags, uint mask);
+    object GetPropertyDescriptionList([In] ref PropertyKey key, [In] ref Guid interfaceId);
+    uint GetItemAttributes(AttributeCombination attributeFlags, uint mask);
     uint GetItemCount();
-    IItemContainer GetChild(uint index);
+    IShellItem GetChild(uint index);
     [return: MarshalAs(UnmanagedType.Interface)]
     object GetEnumerator();
 }
