@@ -1013,23 +1013,23 @@ internal enum LogSeverity : int
 }
 
 [Flags]
-internal enum FileAccessFlags : uint
+internal enum ThumbButtonMask : uint
 {
-    Read = 1u,
-    Write = 2u,
-    Execute = 4u,
-    Delete = 8u,
+    Bitmap = 1u,
+    Icon = 2u,
+    Tooltip = 4u,
+    Flags = 8u,
 }
 
 [Flags]
-internal enum FileShareFlags : uint
+internal enum ThumbButtonFlags : uint
 {
-    None = 0u,
-    Read = 1u,
-    Write = 2u,
-    Delete = 4u,
-    Inherit = 8u,
-    Exclusive = 16u,
+    Enabled = 0u,
+    Disabled = 1u,
+    DismissOnClick = 2u,
+    NoBackground = 4u,
+    Hidden = 8u,
+    NonInteractive = 16u,
 }
 
 internal enum ByteOptionKind : int
@@ -1155,23 +1155,23 @@ internal enum DisplayNameKind : uint
 }
 
 /// <summary>
-/// Pack 8 and the fixed 260-character inline name buffer set the native layout; changing either the
+/// Pack 8 and the fixed 260-character inline tip buffer set the native layout; changing either the
 /// pack or the SizeConst shifts every later field.
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Pack = 8, CharSet = CharSet.Unicode)]
-internal struct ProcessEntry
+internal struct ThumbButton
 {
-    public FileAccessFlags Access;
-    public uint ProcessId;
-    public uint ThreadCount;
-    public IntPtr ParentProcessId;
+    public ThumbButtonMask Mask;
+    public uint Id;
+    public uint Bitmap;
+    public IntPtr IconHandle;
     /// <summary>
-    /// ByValTStr copies into an inline fixed buffer, so names longer than 259 characters are
+    /// ByValTStr copies into an inline fixed buffer, so tips longer than 259 characters are
     /// truncated to leave room for the terminator.
     /// </summary>
     [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
-    public string ExeFile;
-    public FileShareFlags Flags;
+    public string Tip;
+    public ThumbButtonFlags Flags;
 }
 
 /// <summary>
